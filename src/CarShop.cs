@@ -52,7 +52,7 @@ namespace MyResource
                         }
                         break;
                     case 1:
-                        if (selectedVehicle[1] < GetVehicleCount(selectedVehicle[0]))
+                        if (selectedVehicle[1] < GetVehicleCount(selectedVehicle[0]) - 1)
                         {
                             selectedVehicle[1] += 1;
                         }
@@ -216,8 +216,8 @@ namespace MyResource
 
     class Veh
     {
-        public string type { get; set; }
-        public float price { get; set; }
+        public string Type { get; set; }
+        public float Price { get; set; }
         public bool lasttype { get; set; }
         public bool lastveh { get; set; }
     }

@@ -273,7 +273,7 @@ namespace MyResource
 
                     if (repairShops.inShop)
                     {
-                        if (repairShops.menuIndex[1] > 0)
+                        if (repairShops.menuIndex[0] != 2 && repairShops.menuIndex[1] > 0)
                         {
                             repairShops.menuIndex[1]--;
                             if (repairShops.Debug) UI.Notification(repairShops.menuIndex[1].ToString());

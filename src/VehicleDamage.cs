@@ -53,8 +53,7 @@ namespace MyResource
 			Vehicle vehicle = Game.PlayerPed.CurrentVehicle;
 
 			VehicleFailure failure = new VehicleFailure(vehicle);
-			// The list grows by one entry per frame unless VehicleFailure defines equality, since
-			// a new instance is built each call.
+			// VehicleFailure compares by vehicle, so each vehicle gets one entry.
 			if(!vehicles.Contains(failure))
 				vehicles.Add(failure);
 

@@ -410,6 +410,17 @@ namespace MyResource
 			this.vehicle = vehicle;
 		}
 
+		// One record per vehicle: lists of failures find a vehicle's record with Contains.
+		public override bool Equals(object obj)
+		{
+			return obj is VehicleFailure other && other.vehicle == vehicle;
+		}
+
+		public override int GetHashCode()
+		{
+			return vehicle == null ? 0 : vehicle.Handle;
+		}
+
 	}
 
 }

@@ -56,6 +56,14 @@ namespace MyResource.Tests
 
         public int Peds() => Status().Count(l => l.StartsWith("ped: ") || l.StartsWith("player: "));
 
+        /// <summary>The texts drawn, without their positions.</summary>
+        public static List<string> Texts(IEnumerable<string> lines) =>
+            lines.Where(l => l.StartsWith("text: ")).Select(l => l.Substring(6).Split(" @ ")[0]).ToList();
+
+        /// <summary>The player in a new car, past the zombies' sabotage of new vehicles.</summary>
+        public static Session InCar(string model = "adder", params string[] lines) =>
+            new Session(new[] { $"car {model}", "set vehicle BodyHealth 999", "tick" }.Concat(lines).ToArray());
+
         public static string Field(string line, string name) =>
             Regex.Match(line, $@"[ :]{name}=(.*?)(?= \w+=|$)").Groups[1].Value;
 

@@ -194,7 +194,8 @@ namespace FiveM
             string texts = string.Join("\n", GameWorld.Texts);
             if (texts != lastTexts)
             {
-                GameWorld.Log.AddRange(GameWorld.Texts.Count == 0 ? new List<string> { "text: (none)" } : GameWorld.Texts.Select(t => "text: " + t));
+                GameWorld.Log.Add($"drawn: {GameWorld.Texts.Count} texts");
+                GameWorld.Log.AddRange(GameWorld.Texts.Select(t => "text: " + t));
                 lastTexts = texts;
             }
             foreach (string line in GameWorld.Log) print(line);

@@ -56,9 +56,10 @@ namespace MyResource.Tests
 
         public int Peds() => Status().Count(l => l.StartsWith("ped: ") || l.StartsWith("player: "));
 
-        /// <summary>The texts drawn, without their positions.</summary>
+        /// <summary>The last set of texts drawn among the lines, without positions; none when none was drawn.</summary>
         public static List<string> Texts(IEnumerable<string> lines) =>
-            lines.Where(l => l.StartsWith("text: ")).Select(l => l.Substring(6).Split(" @ ")[0]).ToList();
+            lines.Reverse().TakeWhile(l => !l.StartsWith("drawn: ")).Reverse()
+                .Where(l => l.StartsWith("text: ")).Select(l => l.Substring(6).Split(" @ ")[0]).ToList();
 
         /// <summary>The player in a new car, past the zombies' sabotage of new vehicles.</summary>
         public static Session InCar(string model = "adder", params string[] lines) =>

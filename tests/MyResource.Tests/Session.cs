@@ -26,6 +26,19 @@ namespace MyResource.Tests
             Do(lines);
         }
 
+        /// <summary>
+        /// A start whose first spawn (on the second frame, the player alone) has made its peds: a military convoy
+        /// (1 in 100) brings its crew some frames later and would change the counts, so such a start is made again.
+        /// </summary>
+        public static Session Settled()
+        {
+            for (int attempt = 0; ; attempt++)
+            {
+                var s = new Session();
+                if (s.Peds() > 1 && !s.Output.Any(l => l.StartsWith("created: vehicle")) || attempt == 5) return s;
+            }
+        }
+
         static string FindManifest()
         {
             var dir = new DirectoryInfo(AppContext.BaseDirectory);
@@ -99,8 +112,8 @@ namespace MyResource.Tests
             throw new Xunit.Sdk.XunitException("the spawner made no zombie");
         }
 
-        /// <summary>Enough frames for the zombies' sweep to pass every ped once more.</summary>
-        public List<string> Sweep() => Do($"tick {Peds() + 3}");
+        /// <summary>Enough frames for the zombies' sweep, one ped a frame, to pass every ped once more from where it is.</summary>
+        public List<string> Sweep() => Do($"tick {2 * (Peds() + 3)}");
 
         public static readonly string ZombieGroup = ((uint)CitizenFX.Core.Native.API.GetHashKey("ZOMBIE")).ToString();
         public static readonly string SurvivorGroup = ((uint)CitizenFX.Core.Native.API.GetHashKey("SURVIVOR")).ToString();

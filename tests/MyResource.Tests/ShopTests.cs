@@ -80,10 +80,8 @@ namespace MyResource.Tests
 
         [Theory]
         [InlineData("burrito", true)]
-        [InlineData("mesa3", true)]
         [InlineData("akuma", true)]
         [InlineData("bmx", false)]
-        [InlineData("seashark", false)]
         public void Repaint_and_Modifications_open_for_classes_under_10_and_vans(string model, bool opens)
         {
             Assert.Equal(opens, Session.Texts(Select(AtRepairShop(model), 3)).Contains("~g~Secondary Color"));

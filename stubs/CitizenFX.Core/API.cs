@@ -99,9 +99,9 @@ namespace CitizenFX.Core.Native
         }
 
         // Peds
+        /// <summary>The handles of the entities of a pool; the stand-in has the peds' pool, CPed.</summary>
         public static object GetGamePool(string pool) =>
-            (pool == "CPed" ? GameWorld.Entities.Values.OfType<PedState>() : pool == "CVehicle" ? GameWorld.Entities.Values.OfType<VehicleState>() : Enumerable.Empty<EntityState>())
-            .Select(e => (object)e.Handle).ToList();
+            GameWorld.Entities.Values.OfType<PedState>().Where(p => pool == "CPed").Select(p => (object)p.Handle).ToList();
         static readonly Dictionary<int, List<int>> finds = new Dictionary<int, List<int>>();
         public static int FindFirstPed(ref int ped)
         {

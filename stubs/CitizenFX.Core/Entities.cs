@@ -9,11 +9,10 @@ namespace CitizenFX.Core
     public enum VehicleClass
     {
         Compacts = 0, Sedans = 1, SUVs = 2, Coupes = 3, Muscle = 4, SportsClassics = 5, Sports = 6, Super = 7, Motorcycles = 8,
-        OffRoad = 9, Industrial = 10, Utility = 11, Vans = 12, Cycles = 13, Boats = 14, Helicopters = 15, Planes = 16, Service = 17,
-        Emergency = 18, Military = 19, Commercial = 20, Trains = 21
+        OffRoad = 9, Vans = 12, Cycles = 13, Boats = 14, Trains = 21
     }
 
-    public enum VehicleSeat { Driver = -1, Passenger = 0 }
+    public enum VehicleSeat { Driver = -1 }
 
     public enum Control { Pickup = 38, VehicleAttack = 69 }
 
@@ -33,9 +32,9 @@ namespace CitizenFX.Core
 
         protected EntityState State => GameWorld.Get<EntityState>(Handle) ?? new EntityState();
 
-        public Vector3 Position { get => GameWorld.PositionOf(State); set => GameWorld.Move(GameWorld.Get<EntityState>(Handle), value); }
+        public Vector3 Position => GameWorld.PositionOf(State);
 
-        public float Heading { get => State.Heading; set => State.Heading = value; }
+        public float Heading => State.Heading;
 
         public bool IsPersistent { get => State.IsPersistent; set => State.IsPersistent = value; }
 
@@ -83,8 +82,8 @@ namespace CitizenFX.Core
         public float EngineHealth { get => S.EngineHealth; set => S.EngineHealth = value; }
         public float BodyHealth { get => S.BodyHealth; set => S.BodyHealth = value; }
         public float OilLevel { get => S.OilLevel; set => S.OilLevel = value; }
-        public float Speed { get => S.Speed; set => S.Speed = value; }
-        public float CurrentRPM { get => S.CurrentRPM; set => S.CurrentRPM = value; }
+        public float Speed => S.Speed;
+        public float CurrentRPM => S.CurrentRPM;
         public bool IsEngineRunning { get => S.IsEngineRunning; set => S.IsEngineRunning = value; }
         public bool IsEngineStarting { get => S.IsEngineStarting; set => S.IsEngineStarting = value; }
         public bool IsDriveable { get => S.IsDriveable; set => S.IsDriveable = value; }

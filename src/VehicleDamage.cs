@@ -60,8 +60,7 @@ namespace MyResource
 			if(vehicle != lastVehicle)
 			{
 				// Runs only on entering a different vehicle, so the flags restore that vehicle's
-				// saved faults; on a vehicle seen for the first time they keep the previous
-				// vehicle's values.
+				// saved faults; a vehicle seen for the first time starts with none.
 				foreach (var fail in vehicles)
 				{
 					if(fail.vehicle == vehicle)

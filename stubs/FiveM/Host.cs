@@ -72,7 +72,7 @@ namespace FiveM
         }
 
         /// <summary>Runs an action on the host's one thread, then what it left to run, then prints.</summary>
-        public void Within(Action action)
+        void Within(Action action)
         {
             SynchronizationContext previous = Current;
             SetSynchronizationContext(this);

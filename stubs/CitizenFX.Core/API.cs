@@ -63,11 +63,7 @@ namespace CitizenFX.Core.Native
         public static int GetEntityHealth(int entity) => P(entity).Health;
         public static void SetEntityHealth(int entity, int health) => P(entity).Health = health;
         public static float GetEntitySpeed(int entity) => V(entity).Speed;
-        public static Vector3 GetEntityVelocity(int entity)
-        {
-            float h = E(entity).Heading * (float)Math.PI / 180;
-            return new Vector3(-(float)Math.Sin(h), (float)Math.Cos(h), 0) * V(entity).Speed;
-        }
+        public static Vector3 GetEntityVelocity(int entity) => GameWorld.Forward(E(entity).Heading) * V(entity).Speed;
         public static void SetEntityCoordsNoOffset(int entity, float x, float y, float z, bool xAxis, bool yAxis, bool zAxis) =>
             GameWorld.Move(GameWorld.Get<EntityState>(entity), new Vector3(x, y, z));
         public static void FreezeEntityPosition(int entity, bool freeze) => E(entity).IsFrozen = freeze;

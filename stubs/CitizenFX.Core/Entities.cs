@@ -55,9 +55,7 @@ namespace CitizenFX.Core
 
         public bool IsDead => Health <= 0;
 
-        /// <summary>Heading 0 faces north (+Y) and grows anticlockwise.</summary>
-        public Vector3 ForwardVector =>
-            new Vector3(-(float)Math.Sin(Heading * Math.PI / 180), (float)Math.Cos(Heading * Math.PI / 180), 0);
+        public Vector3 ForwardVector => GameWorld.Forward(Heading);
 
         public Vehicle CurrentVehicle => GameWorld.Get<VehicleState>(S.Vehicle) != null ? new Vehicle(S.Vehicle) : null;
 

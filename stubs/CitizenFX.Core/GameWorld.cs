@@ -174,6 +174,10 @@ namespace CitizenFX.Core
             Log.Add($"deleted: {handle}");
         }
 
+        /// <summary>The unit vector a heading faces: 0 faces north (+Y), and headings grow anticlockwise.</summary>
+        public static Vector3 Forward(float heading) =>
+            new Vector3(-(float)Math.Sin(heading * Math.PI / 180), (float)Math.Cos(heading * Math.PI / 180), 0);
+
         /// <summary>A ped in a vehicle is where its vehicle is.</summary>
         public static Vector3 PositionOf(EntityState e) =>
             e is PedState p && Get<VehicleState>(p.Vehicle) is VehicleState v ? v.Position : e?.Position ?? Vector3.Zero;

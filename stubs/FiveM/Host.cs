@@ -125,12 +125,11 @@ namespace FiveM
                     if (GameWorld.Get<VehicleState>(player.Vehicle) is VehicleState vehicle) vehicle.Position = player.Position;
                     break;
                 case "car":
-                    uint hash = (uint)GetHashKey(words[1]);
-                    if (!IsModelValid(hash)) throw new ArgumentException("unknown model " + words[1]);
-                    VehicleState car = GameWorld.AddVehicle(hash, GameWorld.PositionOf(player), player.Heading, true);
-                    player.Vehicle = car.Handle;
-                    player.Seat = words.Length > 2 ? int.Parse(words[2]) : -1;
-                    car.IsEngineRunning = player.Seat == -1;
+                    Vector3 at = GameWorld.PositionOf(player);
+                    int car = CreateVehicle((uint)GetHashKey(words[1]), at.X, at.Y, at.Z, player.Heading, true, false);
+                    if (car == 0) throw new ArgumentException("unknown model " + words[1]);
+                    SetPedIntoVehicle(player.Handle, car, words.Length > 2 ? int.Parse(words[2]) : -1);
+                    GameWorld.Get<VehicleState>(car).IsEngineRunning = player.Seat == -1;
                     break;
                 case "leave":
                     player.Position = GameWorld.PositionOf(player);
@@ -230,7 +229,7 @@ namespace FiveM
             switch (name)
             {
                 case "Server:GetData":
-                    answers.Add(("Client:LoadData", new object[] { server.Admin, server.Bank, server.Cash }));
+                    AnswerData();
                     break;
                 case "Server:GetShops":
                     for (int i = 0; i < server.Shops.Count; i++) AnswerShop(i);
@@ -238,7 +237,7 @@ namespace FiveM
                 case "Server:EditMoney":
                     server.Bank += Convert.ToSingle(args[0]);
                     server.Cash += Convert.ToSingle(args[1]);
-                    answers.Add(("Client:LoadData", new object[] { server.Admin, server.Bank, server.Cash }));
+                    AnswerData();
                     break;
                 case "Server:AddShop":
                     Vector3 position = (Vector3)args[2];
@@ -254,6 +253,8 @@ namespace FiveM
                     break;
             }
         }
+
+        void AnswerData() => answers.Add(("Client:LoadData", new object[] { server.Admin, server.Bank, server.Cash }));
 
         void AnswerShop(int i)
         {

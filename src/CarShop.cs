@@ -60,7 +60,7 @@ namespace MyResource
                             selectedVehicle[1] = 0;
                         break;
                     case 3:
-                        if (money > GetVehiclePrice(selectedVehicle[0], selectedVehicle[1]))
+                        if (money >= GetVehiclePrice(selectedVehicle[0], selectedVehicle[1]))
                         {
                             uint hash = (uint)GetHashKey(GetVehicleModel(selectedVehicle[0], selectedVehicle[1]));
                             Spawner.SpawnEntity(hash, spawn);

@@ -99,6 +99,8 @@ namespace MyResource
                 // health gives 15000 ms, which is over the 10000 ms in-vehicle threshold and so
                 // blacks the screen out. On foot, more than 50 health must be lost at once.
                 int effectDuration = effectBaseTime * (int)(lastHealt - Game.PlayerPed.Health);
+                // Taken before the awaits, so an event during the effect does not count this hit again.
+                lastHealt = Game.PlayerPed.Health;
                 int blackoutDamage = 10000;
                 if (!Game.PlayerPed.IsInVehicle())
                     blackoutDamage = 50000;
@@ -118,8 +120,7 @@ namespace MyResource
                 await Delay(effectDuration);
                 GameplayCamera.StopShaking();
             }
-            // This runs after the awaited effect, so the baseline is the health at the end of the
-            // effect, not at the moment of the hit.
+            // After an effect this takes the health at its end.
             lastHealt = Game.PlayerPed.Health;
         }
 
@@ -286,7 +287,8 @@ namespace MyResource
 
                     if (ignitionFailure)
                     {
-                        if (vehicle.CurrentRPM >= 4000.0f)
+                        // CurrentRPM runs from 0 to 1 (the rev limit), so this is half revs.
+                        if (vehicle.CurrentRPM >= 0.5f)
                         {
                             vehicle.IsEngineRunning = false;
                         }
@@ -346,9 +348,8 @@ namespace MyResource
                     // A tyre only bursts above 100 km/h.
                     if (vehicle.Speed * 3.6f > 100.0f)
                     {
-                        Random randWheel = new Random();
                         // Wheel index 0–3 covers the first four wheels.
-                        vehicle.Wheels[randWheel.Next(0, 4)].Burst();
+                        vehicle.Wheels[rnd.Next(0, 4)].Burst();
                     }
                     break;
                 case 4: //Broken engine

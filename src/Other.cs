@@ -58,9 +58,9 @@ namespace MyResource
                                 UI.Notification("Engine is already fine");
                                 break;
                             }
-                            RepairEngine();
-                            if (money > 500)
+                            if (money >= 500)
                             {
+                                RepairEngine();
                                 TriggerServerEvent("Server:EditMoney", 0, -500f);
                             }
                             else {
@@ -76,9 +76,9 @@ namespace MyResource
                                 UI.Notification("Body is already fine");
                                 break;
                             }
-                            RepairBody();
-                            if (money > 500)
+                            if (money >= 500)
                             {
+                                RepairBody();
                                 TriggerServerEvent("Server:EditMoney", 0, -500f);
                             }
                             else
@@ -93,9 +93,9 @@ namespace MyResource
                                 UI.Notification("Oil tank already full");
                                 break;
                             }
-                            FillOil();
-                            if (money > 50)
+                            if (money >= 50)
                             {
+                                FillOil();
                                 TriggerServerEvent("Server:EditMoney", 0, -50f);
                             }
                             else
@@ -202,10 +202,16 @@ namespace MyResource
                             }
                             break;
                         case 3:
-                            if (primaryColor)
-                                PaintVehicle(vehicle, primaryColor, vehiclePaint.color_1Type, vehiclePaint.color_1Color, 0);
+                            if (money >= 500)
+                            {
+                                if (primaryColor)
+                                    PaintVehicle(vehicle, primaryColor, vehiclePaint.color_1Type, vehiclePaint.color_1Color, 0);
+                                else
+                                    PaintVehicle(vehicle, primaryColor, vehiclePaint.color_2Type, vehiclePaint.color_2Color, 0);
+                                TriggerServerEvent("Server:EditMoney", 0, -500f);
+                            }
                             else
-                                PaintVehicle(vehicle, primaryColor, vehiclePaint.color_2Type, vehiclePaint.color_2Color, 0);
+                                UI.Notification("You don't have enough money");
                             break;
                         case 4:
                             if (GetVehicleClass(GetVehiclePedIsIn(GetPlayerPed(-1), false)) < 10 || GetVehicleClass(GetVehiclePedIsIn(GetPlayerPed(-1), false)) == 12)
@@ -222,10 +228,6 @@ namespace MyResource
                             }
                             break;
                     }
-                    if (primaryColor)
-                        PaintVehicle(vehicle, primaryColor, vehiclePaint.color_1Type, vehiclePaint.color_1Color, 0);
-                    else
-                        PaintVehicle(vehicle, primaryColor, vehiclePaint.color_2Type, vehiclePaint.color_2Color, 0);
                 }
             }
             else if (menuIndex[0] == 2)
@@ -268,44 +270,48 @@ namespace MyResource
 
                 for (int i = -4; i < 6; i++)
                 {
-                    if(menuIndex[1] + i == -1)
+                    int row = menuIndex[1] + i;
+                    // With fewer mod slots than rows, a row past either end of the list goes round it again.
+                    if (row < -(MenuTypesCount + 2) || row > 2 * MenuTypesCount + 1)
+                        row = (row % (MenuTypesCount + 2) + MenuTypesCount + 2) % (MenuTypesCount + 2);
+                    if(row == -1)
                     {
                         menuItems2.Add("Repaint");
                     }
-                    else if (menuIndex[1] + i == -2)
+                    else if (row == -2)
                     {
                         menuItems2.Add("Fix Vehicle");
                     }
-                    else if (menuIndex[1] + i == -3)
+                    else if (row == -3)
                     {
                         menuItems2.Add(currentVehMods.ElementAt(MenuTypesCount - 1).Value + "  " +
                         GetLabelText(GetModTextLabel(vehicle, currentVehMods.ElementAt(MenuTypesCount - 1).Key, GetVehicleMod(vehicle, currentVehMods.ElementAt(MenuTypesCount - 1).Key))) + "     " +
                         string.Format("{0}/{1}", GetVehicleMod(vehicle, currentVehMods.ElementAt(MenuTypesCount - 1).Key) + 1, GetNumVehicleMods(vehicle, currentVehMods.ElementAt(MenuTypesCount - 1).Key)));
                     }
-                    else if (menuIndex[1] + i == -4)
+                    else if (row == -4)
                     {
                         menuItems2.Add(currentVehMods.ElementAt(MenuTypesCount - 2).Value + "  " +
                         GetLabelText(GetModTextLabel(vehicle, currentVehMods.ElementAt(MenuTypesCount - 2).Key, GetVehicleMod(vehicle, currentVehMods.ElementAt(MenuTypesCount - 2).Key))) + "     " +
                         string.Format("{0}/{1}", GetVehicleMod(vehicle, currentVehMods.ElementAt(MenuTypesCount - 2).Key) + 1, GetNumVehicleMods(vehicle, currentVehMods.ElementAt(MenuTypesCount - 2).Key)));
                     }
-                    else if (menuIndex[1] + i == MenuTypesCount)
+                    else if (row == MenuTypesCount)
                     {
                         menuItems2.Add("Fix Vehicle");
                     }
-                    else if (menuIndex[1] + i == MenuTypesCount + 1)
+                    else if (row == MenuTypesCount + 1)
                     {
                         menuItems2.Add("Repaint");
                     }
-                    else if (menuIndex[1] + i > MenuTypesCount + 1) {
-                        int Index = menuIndex[1] + i - MenuTypesCount - 2;
+                    else if (row > MenuTypesCount + 1) {
+                        int Index = row - MenuTypesCount - 2;
                         menuItems2.Add(currentVehMods.ElementAt(Index).Value + "  " +
                         GetLabelText(GetModTextLabel(vehicle, currentVehMods.ElementAt(Index).Key, GetVehicleMod(vehicle, currentVehMods.ElementAt(Index).Key))) + "     " +
                         string.Format("{0}/{1}", GetVehicleMod(vehicle, currentVehMods.ElementAt(Index).Key) + 1, GetNumVehicleMods(vehicle, currentVehMods.ElementAt(Index).Key)));
                     }
                     else {
-                        menuItems2.Add(currentVehMods.ElementAt(menuIndex[1] + i).Value + "  " +
-                        GetLabelText(GetModTextLabel(vehicle, currentVehMods.ElementAt(menuIndex[1] + i).Key, GetVehicleMod(vehicle, currentVehMods.ElementAt(menuIndex[1] + i).Key))) + "     " +
-                        string.Format("{0}/{1}", GetVehicleMod(vehicle, currentVehMods.ElementAt(menuIndex[1] + i).Key) + 1, GetNumVehicleMods(vehicle, currentVehMods.ElementAt(menuIndex[1] + i).Key)));
+                        menuItems2.Add(currentVehMods.ElementAt(row).Value + "  " +
+                        GetLabelText(GetModTextLabel(vehicle, currentVehMods.ElementAt(row).Key, GetVehicleMod(vehicle, currentVehMods.ElementAt(row).Key))) + "     " +
+                        string.Format("{0}/{1}", GetVehicleMod(vehicle, currentVehMods.ElementAt(row).Key) + 1, GetNumVehicleMods(vehicle, currentVehMods.ElementAt(row).Key)));
                     }
                 }
                 Menu.CreateMenu("Repair Shop", menuItems2, 4);

@@ -370,7 +370,7 @@ namespace MyResource
 
             lastHealt = Game.PlayerPed.Health;
             AutoRespawn();
-            return null;
+            return Task.CompletedTask;
         }
 
         public void VehicleChanged()

@@ -10,6 +10,8 @@ namespace MyResource
 {
     class Spawner : BaseScript
     {
+        static Random rand = new Random();
+
         public static async void SpawnEntity(uint hash, Vector3 coords, float heading = 0f)
         {
             if (IsModelValid(hash))
@@ -52,14 +54,14 @@ namespace MyResource
                 #endregion
 
                 Ped ped = await World.CreatePed(hash, newCoords);
+                SetModelAsNoLongerNeeded((uint)hash);
                 if (companion)
                 {
                     ped.Task.LookAt(Game.PlayerPed, 1);
                     SetPedAsGroupMember(ped.Handle, GetPedGroupIndex(Game.PlayerPed.Handle));
                 }
                 #region Giving weapon
-                Random seed = new Random();
-                SetPedCombatAbility(ped.Handle, seed.Next(0, 3));
+                SetPedCombatAbility(ped.Handle, rand.Next(0, 3));
                 if (ammoCount >= 0)
                     GiveWeapon(ped.Handle, weapon, ammoCount);
                 SetPedRelationshipGroupHash(ped.Handle, RelationshipGroup);
@@ -79,7 +81,6 @@ namespace MyResource
 
         public static void GiveWeapon(int ped, int index, int customAmmo = 0)
         {
-            Random rand = new Random();
             switch (index)
             {
                 case 0:
@@ -289,10 +290,9 @@ namespace MyResource
             };
             if (random)
             {
-                Random random2 = new Random();
-                if (zombie) pedHashIndex = random2.Next(0, zombieHashs.Count);
+                if (zombie) pedHashIndex = rand.Next(0, zombieHashs.Count);
                 else
-                    pedHashIndex = random2.Next(0, PedHashs.Count);
+                    pedHashIndex = rand.Next(0, PedHashs.Count);
             }
             if (zombie) return zombieHashs[pedHashIndex];
             else

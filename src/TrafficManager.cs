@@ -49,7 +49,7 @@ namespace MyResource
             Native.API.SetCreateRandomCops(randomCops);
             Native.API.SetFarDrawVehicles(FarDrawVehicles);
 
-            return null;
+            return Task.CompletedTask;
         }
     }
 }

@@ -206,7 +206,8 @@ namespace MyResource
 
 					if (ignitionFailure)
 					{
-						if (vehicle.CurrentRPM >= 4000f)
+						// CurrentRPM runs from 0 to 1 (the rev limit), so this is half revs.
+						if (vehicle.CurrentRPM >= 0.5f)
 						{
 							vehicle.IsEngineRunning = false;
 						}
@@ -261,8 +262,7 @@ namespace MyResource
 				case 3:
 					if (vehicle.Speed * 3.6f > 100)
 					{
-						Random rand = new Random();
-						vehicle.Wheels[rand.Next(0, 4)].Burst();
+						vehicle.Wheels[rnd.Next(0, 4)].Burst();
 					}
 					break;
 				case 4:

@@ -13,7 +13,7 @@ namespace MyResource
     {
         bool zombieMode = true;
         string PlayerGroup; string SurvivorGroup; string MilitaryGroup; string ZombieGroup;  
-        int spawnDelay; System.Random rand;
+        int spawnDelay; static System.Random rand;
 
         public Zombies()
         {
@@ -100,9 +100,9 @@ namespace MyResource
                     // spawn point therefore sits inside a square ring around the player and never
                     // closer than 30 units on either axis.
                     float d1 = (int)rand1.Next(30, 100);
-                    if (this.rand.Next(0, 100) <= 50) d1 *= -1f;
+                    if (Zombies.rand.Next(0, 100) <= 50) d1 *= -1f;
                     float d2 = (int)rand1.Next(30, 100);
-                    if (this.rand.Next(0, 100) <= 50) d2 *= -1f;
+                    if (Zombies.rand.Next(0, 100) <= 50) d2 *= -1f;
 
                     position.X = position.X + d1;
                     position.Y = position.Y + d2;
@@ -179,8 +179,9 @@ namespace MyResource
 
                             await Delay(10);
                             int weapon = rand1.Next(18, 30);
-                            // There is one crew member per seat, numbered 0 to 8. Seats beyond the
-                            // vehicle's capacity are not checked here.
+                            // There is one crew member per seat, the driver (-1) and seats 0 to 7.
+                            // Seats beyond the vehicle's capacity are not checked here.
+                            CreateRandomPed((uint)GetHashKey(SurvivorGroup), coords, weapon, 500, true, false, 0, false, true, randIndex, -1);
                             CreateRandomPed((uint)GetHashKey(SurvivorGroup), coords, weapon, 500, true, false, 0, false, true, randIndex, 0);
                             CreateRandomPed((uint)GetHashKey(SurvivorGroup), coords, weapon, 500, true, false, 0, false, true, randIndex, 1);
                             CreateRandomPed((uint)GetHashKey(SurvivorGroup), coords, weapon, 500, true, false, 0, false, true, randIndex, 2);
@@ -189,7 +190,6 @@ namespace MyResource
                             CreateRandomPed((uint)GetHashKey(SurvivorGroup), coords, weapon, 500, true, false, 0, false, true, randIndex, 5);
                             CreateRandomPed((uint)GetHashKey(SurvivorGroup), coords, weapon, 500, true, false, 0, false, true, randIndex, 6);
                             CreateRandomPed((uint)GetHashKey(SurvivorGroup), coords, weapon, 500, true, false, 0, false, true, randIndex, 7);
-                            CreateRandomPed((uint)GetHashKey(SurvivorGroup), coords, weapon, 500, true, false, 0, false, true, randIndex, 8);
                         }
                     }
                 }
@@ -294,11 +294,12 @@ namespace MyResource
                         // If belonging to survivor or military group
                         else if (GetPedRelationshipGroupHash(index) == (uint)GetHashKey(MilitaryGroup) || GetPedRelationshipGroupHash(index) == (uint)GetHashKey(SurvivorGroup))
                         {
-                            // Survivors or military peds inside a vehicle are deleted. The
-                            // conversion steps below still run on the same handle afterwards.
+                            // Survivors or military peds inside a vehicle are deleted, and the sweep
+                            // goes on to the next ped.
                             if (IsPedInAnyVehicle(index, false))
                             {
                                 DeletePed(ref index);
+                                continue;
                             }
 
                             // New zombie health is 100 to 499.
@@ -360,8 +361,8 @@ namespace MyResource
                     // Do things with dead player
                     else
                     {
-                        // check if the ped is a dead player
-                        if (IsPedAPlayer(index) && IsPedDeadOrDying(index, false))
+                        // check if the ped is the local player, dead: only it can be resurrected here
+                        if (index == player && IsPedDeadOrDying(index, false))
                         {
                             // respawn if player presses E
                             if (distance < 3.0f && IsControlJustReleased(1, (int)Control.Pickup))
@@ -370,7 +371,7 @@ namespace MyResource
                                 SetEntityCoordsNoOffset(index, entityCoords.X, entityCoords.Y, entityCoords.Z, true, false, false);
                                 ClearPedBloodDamage(index);
                                 NetworkResurrectLocalPlayer(entityCoords.X, entityCoords.Y, entityCoords.Z, heading, true, false);
-                                SetPlayerInvincible(index, false);
+                                SetPlayerInvincible(Game.Player.Handle, false);
                             }
                         }
                     }
@@ -436,10 +437,8 @@ namespace MyResource
             bool attack = false;
             if (IsPedShooting(player))
             {
-                // For a silenced shot beyond 80 times the multiplier, the else branch still
-                // applies the unsilenced 500 radius, so silencing only matters beyond that range.
                 if (IsPedCurrentWeaponSilenced(player) && distance < 80.0f * detectionMultiplier) attack = true;
-                else if (distance < 500.0f * detectionMultiplier) attack = true;
+                else if (!IsPedCurrentWeaponSilenced(player) && distance < 500.0f * detectionMultiplier) attack = true;
             }
             else if (IsPedInAnyVehicle(player, false))
             {
@@ -524,6 +523,7 @@ namespace MyResource
 
             // Spawn peds
             Ped ped = await World.CreatePed(hash, coords);
+            SetModelAsNoLongerNeeded((uint)hash);
 
             if (companion)
             {
@@ -532,7 +532,6 @@ namespace MyResource
                 SetPedAsGroupMember(ped.Handle, GetPedGroupIndex(Game.PlayerPed.Handle));
             }
 
-            Random rand = new Random();
             // Combat ability is 0, 1 or 2, rolled per ped.
             SetPedCombatAbility(ped.Handle, rand.Next(0, 3));
 
@@ -575,7 +574,6 @@ namespace MyResource
         /// </summary>
         public static void GiveWeapon(int ped, int index, int customAmmo = 0)
         {
-            Random rand = new Random();
             switch (index)
             {
                 case 0:
@@ -750,7 +748,6 @@ namespace MyResource
             {
                 // If random is false, the caller's pedHashIndex is used directly and must be
                 // inside the chosen list.
-                Random rand = new Random();
                 if (zombie) pedHashIndex = rand.Next(0, zomb.Count);
                 else pedHashIndex = rand.Next(0, survive.Count);
             }

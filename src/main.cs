@@ -233,7 +233,7 @@ namespace MyResource
             API.SetEntityCoordsNoOffset(player, position.X, position.Y, position.Z, true, false, false);
             API.ClearPedBloodDamage(player);
             API.NetworkResurrectLocalPlayer(position.X, position.Y, position.Z, heading, true, false);
-            API.SetPlayerInvincible(player, false);
+            API.SetPlayerInvincible(Game.Player.Handle, false);
         }
         
     }

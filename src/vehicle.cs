@@ -229,7 +229,8 @@ namespace MyResource
 
 				if (ignitionFailure)
 				{
-					if ((vehicle.CurrentRPM) >= 4000)
+					// CurrentRPM runs from 0 to 1 (the rev limit), so this is half revs.
+					if ((vehicle.CurrentRPM) >= 0.5f)
 					{
 						vehicle.IsEngineRunning = false;
 					}
@@ -278,7 +279,7 @@ namespace MyResource
 			
 		}
 
-		public void SeatBeltEjector()
+		public async void SeatBeltEjector()
 		{
 			int playerPed = GetPlayerPed(-1);
 			int playervehicle = GetVehiclePedIsIn(playerPed, false);
@@ -290,7 +291,7 @@ namespace MyResource
 			if (oldSpeed > safeSpeed && oldSpeed - speed > 3)
 			{
 				SetEntityCoordsNoOffset(playerPed, pos.X, pos.Y, pos.Z, true, false, true);
-				Delay(10);
+				await Delay(10);
 				SetPedToRagdoll(playerPed, 1000, 1000, 0, false, false, false);
 			}
 
@@ -326,8 +327,7 @@ namespace MyResource
 						// A tyre bursts only above 100 km/h.
 						if (vehicle.Speed * 3.6f > 100.0f)
 						{
-							Random r = new Random();
-							vehicle.Wheels[r.Next(0,4)].Burst();
+							vehicle.Wheels[rand.Next(0,4)].Burst();
 						}
 						break;
 					}

@@ -43,8 +43,8 @@ namespace MyResource.Properties
 
         /// <summary>
         /// Runs every frame. Control 38 toggles the menu only while in a vehicle and near a shop,
-        /// controls 14 and 15 move the highlight down and up, and leaving the shop range closes the
-        /// menu.
+        /// controls 14 and 15 move the highlight down and up, and leaving the shop range or the vehicle
+        /// closes the menu.
         /// </summary>
         public Task OpenMenu()
         {
@@ -62,7 +62,7 @@ namespace MyResource.Properties
                         inShop = false;
                 }
             }
-            if (inShop && !IsPedInShop())
+            if (inShop && (!IsPedInShop() || !Game.PlayerPed.IsInVehicle()))
                 inShop = false;
             if (inShop)
             {
@@ -104,8 +104,7 @@ namespace MyResource.Properties
                 Menu();
             }
             
-            // Returns null instead of a completed task for the tick handler.
-            return null;
+            return Task.CompletedTask;
         }
 
         public void Menu()

@@ -227,9 +227,10 @@ namespace CitizenFX.Core.Native
         /// <summary>The colour's name; the stand-in has no names and gives its number.</summary>
         public static string GetVehicleModColor_1Name(int vehicle, bool p1) => V(vehicle).Color1.Split(' ')[1];
         public static string GetVehicleModColor_2Name(int vehicle) => V(vehicle).Color2.Split(' ')[1];
-        /// <summary>Road vehicles (classes under 13) have the one kit of GameWorld.ModKit.</summary>
+        /// <summary>Road vehicles (classes under 13) have the first ModSlots slots of the one kit of GameWorld.ModKit.</summary>
         public static int GetNumVehicleMods(int vehicle, int modType) =>
-            GameWorld.Get<VehicleState>(vehicle) is VehicleState v && v.Class < 13 && GameWorld.ModKit.TryGetValue(modType, out int n) ? n : 0;
+            GameWorld.Get<VehicleState>(vehicle) is VehicleState v && v.Class < 13 && GameWorld.ModKit.Keys.Take(v.ModSlots).Contains(modType)
+                ? GameWorld.ModKit[modType] : 0;
         public static int GetVehicleMod(int vehicle, int modType) => V(vehicle).Mods.TryGetValue(modType, out int mod) ? mod : -1;
         public static void SetVehicleMod(int vehicle, int modType, int modIndex, bool customTires)
         {

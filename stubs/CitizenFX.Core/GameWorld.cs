@@ -31,7 +31,7 @@ namespace CitizenFX.Core
 
     public class VehicleState : EntityState
     {
-        public int Class, CurrentGear, DoorsLocked;
+        public int Class, CurrentGear, DoorsLocked, ModSlots = 99;
         public float EngineHealth, BodyHealth, OilLevel, FuelLevel, EngineTemperature, TurboPressure, Speed, CurrentRPM,
             EnginePowerMultiplier, EngineTorqueMultiplier, DirtLevel;
         public bool IsEngineRunning, IsEngineStarting, IsDriveable, IsStolen, IsWanted, NeedsToBeHotwired, PreviouslyOwnedByPlayer;

@@ -178,7 +178,7 @@ namespace FiveM
                         if (task.IsFaulted) GameWorld.Error(task.Exception.InnerException);
                     }
                     running[tick] = null;
-                    GameWorld.Guard(() => running[tick] = tick());
+                    GameWorld.Guard(() => running[tick] = tick() ?? throw new NullReferenceException("the tick handler gave no task to await"));
                     Drain();
                 }
             }

@@ -11,6 +11,7 @@ namespace MyResource.Tests
             var hit = s.Do("set player Health 180", "tick");
             Assert.Contains("shake: DrunkWeb 2", hit);
             Assert.Contains("effect: start DrugsMichaelAliensFight 10000 ms", hit);
+            Assert.DoesNotContain("shake: DrunkWeb 2", s.Do("event gameEventTriggered CEventNetworkEntityDamage", "tick"));
         }
 
         [Fact]
@@ -51,6 +52,7 @@ namespace MyResource.Tests
             s.Do("press 15", "tick", "press 69", "tick", "press 69", "tick");
             Assert.Equal("0 2", s.Vehicle("Color2"));
             Assert.Contains("~g~Body Modifications", Session.Texts(s.Do("press 14", "tick", "press 69", "tick", "tick")));
+            Assert.DoesNotContain(s.Output, l => l.StartsWith("error:"));
         }
 
         [Theory]

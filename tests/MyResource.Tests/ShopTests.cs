@@ -29,13 +29,20 @@ namespace MyResource.Tests
         }
 
         [Theory]
-        [InlineData(500, false)]
-        [InlineData(501, true)]
-        public void A_repair_is_charged_only_when_cash_is_over_the_price(int cash, bool charged)
+        [InlineData(499, false)]
+        [InlineData(500, true)]
+        public void A_repair_or_repaint_is_charged_and_done_only_when_cash_covers_the_price(int cash, bool done)
         {
-            var output = Select(AtRepairShop("adder", cash, "set vehicle EngineHealth 500"), 0);
-            Assert.Equal(charged, output.Contains("server: Server:EditMoney 0 -500"));
-            Assert.Equal(!charged, output.Contains("help: You don't have enough money"));
+            var s = AtRepairShop("adder", cash, "set vehicle EngineHealth 500");
+            var output = Select(s, 0);
+            Assert.Equal(done, output.Contains("server: Server:EditMoney 0 -500"));
+            Assert.Equal(!done, output.Contains("help: You don't have enough money"));
+            Assert.Equal(done ? 1000f : 500f, s.VehicleFloat("EngineHealth"));
+            s = AtRepairShop("adder", cash);
+            Select(s, 3);
+            output = Keys(s, 14, 14, 69, 14, 69);
+            Assert.Equal(done, output.Contains("server: Server:EditMoney 0 -500"));
+            Assert.Equal(done ? "0 1" : "0 0", s.Vehicle("Color2"));
         }
 
         [Fact]
@@ -60,7 +67,7 @@ namespace MyResource.Tests
         }
 
         [Fact]
-        public void The_repaint_page_cycles_paint_type_and_colour_and_paints_the_vehicle()
+        public void The_repaint_page_cycles_paint_type_and_colour_and_paints_the_vehicle_for_500()
         {
             var s = AtRepairShop();
             var page = Session.Texts(Select(s, 3));
@@ -71,11 +78,13 @@ namespace MyResource.Tests
             var types = Enumerable.Range(0, 6).Select(i => Session.Texts(Keys(s, 69)).Single(t => t.Contains("Paint type: "))).ToList();
             Assert.Equal(new[] { "Metallic", "Pearl", "Matte", "Metal", "Chrome", "Normal" }, types.Select(t => t.Split(": ")[1]));
             Keys(s, 69, 14);
-            Keys(s, Enumerable.Repeat(69, 75).ToArray());
-            Assert.Equal("1 0 0", s.Vehicle("Color1"));
-            Assert.Contains("~g~Color: 2", Session.Texts(Keys(s, 69, 69)));
+            Keys(s, Enumerable.Repeat(69, 77).ToArray());
+            Assert.Equal("0 0 0", s.Vehicle("Color1"));
+            var applied = Keys(s, 14, 69);
+            Assert.Contains("server: Server:EditMoney 0 -500", applied);
+            Assert.Contains("Color: 2", Session.Texts(applied));
             Assert.Equal("1 2 0", s.Vehicle("Color1"));
-            Assert.Contains("~g~Fix Engine (500$)", Session.Texts(Keys(s, 14, 14, 69)));
+            Assert.Contains("~g~Fix Engine (500$)", Session.Texts(Keys(s, 14, 69)));
         }
 
         [Theory]
@@ -105,6 +114,16 @@ namespace MyResource.Tests
             Assert.Contains("~g~Repaint", Session.Texts(Keys(s, 14)));
             Assert.Contains("~g~SPOILER  MOD0_0     1/3", Session.Texts(Keys(s, 14)));
             Assert.Contains("WHEELS  NULL     0/10", Session.Texts(Keys(s, 15)));
+        }
+
+        [Fact]
+        public void With_one_mod_slot_the_modifications_rows_go_round_it()
+        {
+            var s = AtRepairShop("adder", 2000, "set vehicle ModSlots 1");
+            var page = Session.Texts(Select(s, 4));
+            Assert.Equal(new[] { "Repaint", "SPOILER  NULL     0/3", "Fix Vehicle", "Repaint", "~g~SPOILER  NULL     0/3", "Fix Vehicle", "Repaint",
+                "SPOILER  NULL     0/3", "Fix Vehicle", "Repaint" }, page.Skip(page.IndexOf("Repair Shop") + 1));
+            Assert.DoesNotContain(s.Output, l => l.StartsWith("error:"));
         }
 
         [Fact]
@@ -144,9 +163,9 @@ namespace MyResource.Tests
         }
 
         [Theory]
-        [InlineData(15000, false)]
-        [InlineData(15001, true)]
-        public void The_dealer_sells_only_when_the_bank_is_over_the_price(int bank, bool sold)
+        [InlineData(14999, false)]
+        [InlineData(15000, true)]
+        public void The_dealer_sells_only_when_the_bank_covers_the_price(int bank, bool sold)
         {
             var s = new Session($"event Client:LoadData true {bank} 0", "tp -56.8 -1098.7 26.4", "press 38", "tick");
             var output = s.Do("press 14", "tick", "press 14", "tick", "press 14", "tick", "press 14", "tick", "press 69", "tick 12");

@@ -61,7 +61,7 @@ namespace MyResource.Tests
         public void Without_a_seat_belt_a_sudden_stop_throws_the_player_out()
         {
             var s = Session.InCar("adder", "set vehicle Speed 60", "tick");
-            Assert.Contains("ragdoll: 1 for 1000 ms", s.Do("set vehicle Speed 50", "tick"));
+            Assert.Contains("ragdoll: 1 for 1000 ms", s.Do("set vehicle Speed 50", "tick 2"));
             Assert.Equal("0", s.Player("Vehicle"));
         }
 
@@ -70,7 +70,7 @@ namespace MyResource.Tests
         {
             var s = Session.InCar("adder", "hold 37", "press 14", "tick", "press 14", "tick", "press 69", "tick", "release 37", "tick");
             Assert.Contains("75", s.World("DisabledControls"));
-            Assert.DoesNotContain(s.Do("set vehicle Speed 60", "tick", "set vehicle Speed 50", "tick"), l => l.StartsWith("ragdoll:"));
+            Assert.DoesNotContain(s.Do("set vehicle Speed 60", "tick", "set vehicle Speed 50", "tick 2"), l => l.StartsWith("ragdoll:"));
             Assert.NotEqual("0", s.Player("Vehicle"));
         }
 
@@ -81,7 +81,7 @@ namespace MyResource.Tests
         public void Ejection_needs_over_50_and_a_drop_of_more_than_3(float before, float after, bool ejected)
         {
             var s = Session.InCar("adder", $"set vehicle Speed {before}", "tick");
-            Assert.Equal(ejected, s.Do($"set vehicle Speed {after}", "tick").Contains("ragdoll: 1 for 1000 ms"));
+            Assert.Equal(ejected, s.Do($"set vehicle Speed {after}", "tick 2").Contains("ragdoll: 1 for 1000 ms"));
         }
 
         static Session Cruising() =>

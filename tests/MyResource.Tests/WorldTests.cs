@@ -22,6 +22,7 @@ namespace MyResource.Tests
             Assert.Equal("0.3", s.World("PedDensity"));
             Assert.Equal("0.3", s.World("ScenarioPedDensity"));
             foreach (string f in new[] { "RandomTrains", "RandomBoats", "GarbageTrucks", "RandomCops", "FarDrawVehicles" }) Assert.Equal("True", s.World(f));
+            Assert.DoesNotContain(s.Output, l => l.StartsWith("error:"));
         }
 
         static readonly string[] ZombieWeapons =
@@ -118,6 +119,7 @@ namespace MyResource.Tests
         [Theory]
         [InlineData("Shooting", 749f, true)]
         [InlineData("Shooting WeaponSilenced", 100f, true)]
+        [InlineData("Shooting WeaponSilenced", 121f, false)]
         [InlineData("Running", 74f, true)]
         [InlineData("Running", 76f, false)]
         [InlineData("Walking", 29f, true)]

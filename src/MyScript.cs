@@ -9,9 +9,9 @@ namespace MyResource
 {
     public class MyScript : BaseScript
     {
-        float lastHealt;
-        float engineHealt;
-        float bodyHealt;
+        float lastHealth;
+        float engineHealth;
+        float bodyHealth;
         Vehicle lastVehicle;
         int effectBaseTime = 1000;
         float damageMultiplier = 20.0f;
@@ -91,16 +91,16 @@ namespace MyResource
 
         async void PlayerBlackout()
         {
-            // lastHealt starts at 0, so the first event only records the current health and shows
+            // lastHealth starts at 0, so the first event only records the current health and shows
             // no effect.
-            if (lastHealt > Game.PlayerPed.Health && !Game.PlayerPed.IsDead)
+            if (lastHealth > Game.PlayerPed.Health && !Game.PlayerPed.IsDead)
             {
                 // Each point of health lost adds one second of effect. For example, losing 15
                 // health gives 15000 ms, which is over the 10000 ms in-vehicle threshold and so
                 // blacks the screen out. On foot, more than 50 health must be lost at once.
-                int effectDuration = effectBaseTime * (int)(lastHealt - Game.PlayerPed.Health);
+                int effectDuration = effectBaseTime * (int)(lastHealth - Game.PlayerPed.Health);
                 // Taken before the awaits, so an event during the effect does not count this hit again.
-                lastHealt = Game.PlayerPed.Health;
+                lastHealth = Game.PlayerPed.Health;
                 int blackoutDamage = 10000;
                 if (!Game.PlayerPed.IsInVehicle())
                     blackoutDamage = 50000;
@@ -121,7 +121,7 @@ namespace MyResource
                 GameplayCamera.StopShaking();
             }
             // After an effect this takes the health at its end.
-            lastHealt = Game.PlayerPed.Health;
+            lastHealth = Game.PlayerPed.Health;
         }
 
         void RemoveBlackout()
@@ -154,7 +154,7 @@ namespace MyResource
                 }
             }
 
-            VehicleHealt(vehicle);
+            VehicleHealth(vehicle);
 
             if (API.IsControlJustReleased(1, 37))
             {
@@ -193,24 +193,24 @@ namespace MyResource
             API.DisplayHelpTextFromStringLabel(0, false, false, 10 * 1000);
         }
 
-        private void VehicleHealt(Vehicle vehicle)
+        private void VehicleHealth(Vehicle vehicle)
         {
             int VehiclePedIsIn = API.GetVehiclePedIsIn(API.GetPlayerPed(-1), false);
             float engineTemp = API.GetVehicleEngineTemperature(VehiclePedIsIn);
             float oilLevel = API.GetVehicleOilLevel(VehiclePedIsIn);
 
-            // The stored engineHealt and bodyHealt belong to the previous vehicle. On the first
+            // The stored engineHealth and bodyHealth belong to the previous vehicle. On the first
             // frame in a new vehicle they are only refreshed, so no false damage is taken from the
             // other car's values.
             if (lastVehicle == vehicle)
             {
                 // Runs only when engine health did not rise. A frame where health went up is just
                 // recorded as the new baseline.
-                if (engineHealt >= vehicle.EngineHealth)
+                if (engineHealth >= vehicle.EngineHealth)
                 {
                     float speedKmh = vehicle.Speed;
-                    float engineDelta = engineHealt - vehicle.EngineHealth;
-                    float bodyDelta = bodyHealt - vehicle.BodyHealth;
+                    float engineDelta = engineHealth - vehicle.EngineHealth;
+                    float bodyDelta = bodyHealth - vehicle.BodyHealth;
                     // Body loss weighs 20 times engine loss. For example, an engine drop of 5 with
                     // a body drop of 2 gives 5 + 40 = 45.
                     float realDamage = engineDelta + bodyDelta * damageMultiplier;
@@ -322,8 +322,8 @@ namespace MyResource
             }
 
             API.SetVehicleCanDeformWheels(VehiclePedIsIn, true);
-            engineHealt = vehicle.EngineHealth;
-            bodyHealt = vehicle.BodyHealth;
+            engineHealth = vehicle.EngineHealth;
+            bodyHealth = vehicle.BodyHealth;
         }
 
         private void EngineFailure(Vehicle vehicle)

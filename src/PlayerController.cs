@@ -11,7 +11,7 @@ namespace MyResource
     {
         Player player;
         public PlayerData playerData = new PlayerData();
-        public float lastHealt;
+        public float lastHealth;
         int respawnTimer;
         int reviveTimer;
         bool Death;
@@ -352,9 +352,9 @@ namespace MyResource
 
 
             }
-            if (Game.PlayerPed.Health < lastHealt)
+            if (Game.PlayerPed.Health < lastHealth)
             {
-                PlayerDamage.PlayerBlackout(lastHealt);
+                PlayerDamage.PlayerBlackout(lastHealth);
             }
 
             if (Game.PlayerPed.IsDead)
@@ -368,7 +368,7 @@ namespace MyResource
                 vehicleController.CruiseControl();
 
 
-            lastHealt = Game.PlayerPed.Health;
+            lastHealth = Game.PlayerPed.Health;
             AutoRespawn();
             return Task.CompletedTask;
         }

@@ -238,7 +238,7 @@ namespace MyResource
 
         public static PedHash GetHash(bool random, bool zombie, int pedHashIndex = 0)
         {
-            List<PedHash> zombieHashs = new List<PedHash>
+            List<PedHash> zombieHashes = new List<PedHash>
             {
                 unchecked((PedHash)(-1244692252)),
                 unchecked((PedHash)(-1332260293)),
@@ -259,7 +259,7 @@ namespace MyResource
                 (PedHash)1897303236,
                 (PedHash)1302784073
             };
-            List<PedHash> PedHashs = new List<PedHash>
+            List<PedHash> pedHashes = new List<PedHash>
             {
                 unchecked((PedHash)(-520477356)),
                 (PedHash)1825562762,
@@ -290,13 +290,13 @@ namespace MyResource
             };
             if (random)
             {
-                if (zombie) pedHashIndex = rand.Next(0, zombieHashs.Count);
+                if (zombie) pedHashIndex = rand.Next(0, zombieHashes.Count);
                 else
-                    pedHashIndex = rand.Next(0, PedHashs.Count);
+                    pedHashIndex = rand.Next(0, pedHashes.Count);
             }
-            if (zombie) return zombieHashs[pedHashIndex];
+            if (zombie) return zombieHashes[pedHashIndex];
             else
-                return PedHashs[pedHashIndex];
+                return pedHashes[pedHashIndex];
         }
     }
 }

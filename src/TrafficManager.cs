@@ -13,7 +13,7 @@ namespace MyResource
         public float ParkedVehicles { get; set; }
         public bool Trains { get; set; }
         public bool Boats { get; set; }
-        public bool CarbageTrucks { get; set; }
+        public bool GarbageTrucks { get; set; }
         public bool randomCops { get; set; }
         public bool FarDrawVehicles { get; set; }
 
@@ -31,7 +31,7 @@ namespace MyResource
             ParkedVehicles = vehicles;
             Trains = trainsAndBoats;
             Boats = trainsAndBoats;
-            CarbageTrucks = other;
+            GarbageTrucks = other;
             randomCops = other;
             FarDrawVehicles = farDrawVehicles;
         }
@@ -45,7 +45,7 @@ namespace MyResource
             Native.API.SetScenarioPedDensityMultiplierThisFrame(PedDensity, PedDensity);
             Native.API.SetRandomTrains(Trains);
             Native.API.SetRandomBoats(Boats);
-            Native.API.SetGarbageTrucks(CarbageTrucks);
+            Native.API.SetGarbageTrucks(GarbageTrucks);
             Native.API.SetCreateRandomCops(randomCops);
             Native.API.SetFarDrawVehicles(FarDrawVehicles);
 

@@ -11,7 +11,7 @@ namespace MyResource
 	public class VehicleDamage : BaseScript
 	{
 		private float damageMultiplier = 20.0f;
-		private float engineHealt;
+		private float engineHealth;
 
 		private bool engineFailure = false;
 		private bool ignitionFailure = false;
@@ -19,7 +19,7 @@ namespace MyResource
 		private bool overheat = false;
 		private bool overrideHandlings = false;
 
-		private float bodyHealt;
+		private float bodyHealth;
 
 		List<VehicleFailure> vehicles = new List<VehicleFailure>();
 		Vehicle lastVehicle;
@@ -74,7 +74,7 @@ namespace MyResource
 
 			}
 
-			VehicleHealt(vehicle);
+			VehicleHealth(vehicle);
 
 			if (IsControlJustReleased(1, 37))
 			{
@@ -105,25 +105,25 @@ namespace MyResource
 			lastVehicle = vehicle;
 		}
 
-		private void VehicleHealt(Vehicle vehicle)
+		private void VehicleHealth(Vehicle vehicle)
 		{
 			int player = GetVehiclePedIsIn(GetPlayerPed(-1), false);
 			float eTemp = GetVehicleEngineTemperature(player);
 			float oil = GetVehicleOilLevel(player);
 
-			// On the first frame in a vehicle, engineHealt and bodyHealt still hold the previous
+			// On the first frame in a vehicle, engineHealth and bodyHealth still hold the previous
 			// vehicle's values, so no damage is applied until both have been sampled for this one.
 			if (lastVehicle == vehicle)
 			{
 				//Vehicle Damage Multiplier
-				if (engineHealt >= vehicle.EngineHealth)
+				if (engineHealth >= vehicle.EngineHealth)
 				{
 					float speed = vehicle.Speed;
-					float engineHealthtTemp = engineHealt - vehicle.EngineHealth;
-					float bodyHealthTemp = bodyHealt - vehicle.BodyHealth;
+					float engineHealthTemp = engineHealth - vehicle.EngineHealth;
+					float bodyHealthTemp = bodyHealth - vehicle.BodyHealth;
 					// Only body loss is multiplied: an engine drop of 10 plus a body drop of 5
 					// gives 10 + 5 * 20 = 110.
-					float temp = engineHealthtTemp + bodyHealthTemp * damageMultiplier;
+					float temp = engineHealthTemp + bodyHealthTemp * damageMultiplier;
 
 					if (temp < 0f)
 					{
@@ -241,8 +241,8 @@ namespace MyResource
 
 			// Runs every frame, even in frames where no damage was applied.
 			SetVehicleCanDeformWheels(player, true);
-			engineHealt = vehicle.EngineHealth;
-			bodyHealt = vehicle.BodyHealth;
+			engineHealth = vehicle.EngineHealth;
+			bodyHealth = vehicle.BodyHealth;
 		}
 
 		private void EngineFailure(Vehicle vehicle)

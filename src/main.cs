@@ -137,28 +137,28 @@ namespace MyResource
                 case 1:
                     {
                         Vector3 pPos = API.GetEntityCoords(API.GetPlayerPed(-1), false);
-                        int cloestH = 0;
-                        float cloestV = -1;
+                        int closestHospital = 0;
+                        float closestDistance = -1;
                         // Linear scan over the hospitals. The first entry sets the starting
                         // distance, and a later one replaces it only when strictly closer, so on a
                         // tie the earlier entry wins.
                         for (int i = 0; i < Hospitals.Count; i++)
                         {
-                            if (cloestV<0)
+                            if (closestDistance<0)
                             {
-                                cloestV = Vector3.Distance(pPos, Hospitals.ElementAt(i).Key);
+                                closestDistance = Vector3.Distance(pPos, Hospitals.ElementAt(i).Key);
                             } else
                             {
-                                if (Vector3.Distance(pPos, Hospitals.ElementAt(i).Key) < cloestV)
+                                if (Vector3.Distance(pPos, Hospitals.ElementAt(i).Key) < closestDistance)
                                 {
-                                    cloestV = Vector3.Distance(pPos, Hospitals.ElementAt(i).Key);
-                                    cloestH = i;
+                                    closestDistance = Vector3.Distance(pPos, Hospitals.ElementAt(i).Key);
+                                    closestHospital = i;
                                 }
                             }
                         }
                         // Index 0 is used when no closer hospital is found. The dictionary value
                         // is used as the respawn heading.
-                        PlayerDamage.RespawnPlayer(Hospitals.ElementAt(cloestH).Key, Hospitals.ElementAt(cloestH).Value);
+                        PlayerDamage.RespawnPlayer(Hospitals.ElementAt(closestHospital).Key, Hospitals.ElementAt(closestHospital).Value);
                     }
                     break;
                 // Type 2, and any unlisted type, does nothing.
@@ -170,15 +170,15 @@ namespace MyResource
 
     internal class PlayerDamage : BaseScript
     {
-        public async static void PlayerBlackout(float lastHealt)
+        public async static void PlayerBlackout(float lastHealth)
         {
             // Only a drop of more than 5 health on a living ped sets off the effect, so chip
             // damage and death are ignored.
-            if (lastHealt - 5 > Game.PlayerPed.Health && !Game.PlayerPed.IsDead)
+            if (lastHealth - 5 > Game.PlayerPed.Health && !Game.PlayerPed.IsDead)
             {
                 // One second per point of health lost. Example: health falling from 150 to 120
                 // gives 30000 ms.
-                int effectDuration = 1000 * (int)(lastHealt - Game.PlayerPed.Health);
+                int effectDuration = 1000 * (int)(lastHealth - Game.PlayerPed.Health);
 
                 // Blackout threshold in effect milliseconds: 10000 (over 10 health lost) in a
                 // vehicle, 40000 (over 40 health lost) on foot.
@@ -212,9 +212,9 @@ namespace MyResource
                 GameplayCamera.StopShaking();
             }
 
-            // lastHealt is a by-value parameter, so this assignment does not reach the caller,
+            // lastHealth is a by-value parameter, so this assignment does not reach the caller,
             // which has to track the last health itself.
-            lastHealt = Game.PlayerPed.Health;
+            lastHealth = Game.PlayerPed.Health;
         }
 
         public static void RemoveBlackout()

@@ -10,8 +10,8 @@ namespace MyResource
 		List<VehicleFailure> vehicles = new List<VehicleFailure>();
 		Random rand = new Random();
 
-		float engineHealt;
-		float bodyHealt;
+		float engineHealth;
+		float bodyHealth;
 		float damageMultiplier = 20; // тяжелее выжить
 
 		bool engineFailure = false;
@@ -65,7 +65,7 @@ namespace MyResource
 				
 			}
 			
-			VehicleHealt(playerLast);
+			VehicleHealth(playerLast);
 			// Writes this frame's flags back into the current vehicle's record.
 			SaveData(playerLast);
 
@@ -136,7 +136,7 @@ namespace MyResource
 				
 		}
 
-		void VehicleHealt(Vehicle vehicle)
+		void VehicleHealth(Vehicle vehicle)
 		{
 			int playervehicle = GetVehiclePedIsIn(GetPlayerPed(-1), false);
 			float engineTemp = GetVehicleEngineTemperature(playervehicle);
@@ -145,11 +145,11 @@ namespace MyResource
 
 			// Runs only while in the same vehicle as last frame and the engine has not been
 			// repaired upward; otherwise just the stored health is refreshed.
-			if (lastVehicle == vehicle && engineHealt >= vehicle.EngineHealth)
+			if (lastVehicle == vehicle && engineHealth >= vehicle.EngineHealth)
 			{
 				float speedMSec = vehicle.Speed;
-				float engineDelta = engineHealt - vehicle.EngineHealth;
-				float bodyDelta = bodyHealt - vehicle.BodyHealth;
+				float engineDelta = engineHealth - vehicle.EngineHealth;
+				float bodyDelta = bodyHealth - vehicle.BodyHealth;
 				// Body loss counts 20 times as much as engine loss; a negative sum (repair) is
 				// clamped to zero below so healing never raises damage.
 				float healthDelta = engineDelta + bodyDelta * damageMultiplier;
@@ -264,8 +264,8 @@ namespace MyResource
 			SetVehicleCanDeformWheels(playervehicle, true);
 			// These stored values are the baseline for next frame's deltas, so they must be taken
 			// after this frame's extra damage is applied.
-			engineHealt = vehicle.EngineHealth;
-			bodyHealt = vehicle.BodyHealth;
+			engineHealth = vehicle.EngineHealth;
+			bodyHealth = vehicle.BodyHealth;
 
 
 			// A fastened belt zeroes the tracked speeds so the ejection check never sees a sudden

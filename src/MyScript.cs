@@ -195,9 +195,9 @@ namespace MyResource
 
         private void VehicleHealth(Vehicle vehicle)
         {
-            int VehiclePedIsIn = API.GetVehiclePedIsIn(API.GetPlayerPed(-1), false);
-            float engineTemp = API.GetVehicleEngineTemperature(VehiclePedIsIn);
-            float oilLevel = API.GetVehicleOilLevel(VehiclePedIsIn);
+            int playerVehicle = API.GetVehiclePedIsIn(API.GetPlayerPed(-1), false);
+            float engineTemp = API.GetVehicleEngineTemperature(playerVehicle);
+            float oilLevel = API.GetVehicleOilLevel(playerVehicle);
 
             // The stored engineHealth and bodyHealth belong to the previous vehicle. On the first
             // frame in a new vehicle they are only refreshed, so no false damage is taken from the
@@ -208,7 +208,7 @@ namespace MyResource
                 // recorded as the new baseline.
                 if (engineHealth >= vehicle.EngineHealth)
                 {
-                    float speedKmh = vehicle.Speed;
+                    float speed = vehicle.Speed;
                     float engineDelta = engineHealth - vehicle.EngineHealth;
                     float bodyDelta = bodyHealth - vehicle.BodyHealth;
                     // Body loss weighs 20 times engine loss. For example, an engine drop of 5 with
@@ -218,16 +218,16 @@ namespace MyResource
 
                     // Speed is multiplied by 3.6 to get km/h, then divided by 50, so damage is
                     // scaled 1x at 50 km/h and 2x at 100 km/h.
-                    vehicle.EngineHealth -= realDamage * (speedKmh * 3.6f / 50);
+                    vehicle.EngineHealth -= realDamage * (speed * 3.6f / 50);
                     // Keeps engine health at 1 instead of letting it reach zero or go negative.
                     if (vehicle.EngineHealth <= 0.9f)
                         vehicle.EngineHealth = 1.0f;
 
-                    vehicle.BodyHealth -= realDamage * (speedKmh * 3.6f / 50);
+                    vehicle.BodyHealth -= realDamage * (speed * 3.6f / 50);
 
-                    float kmh = speedKmh / 2.5f;
-                    API.SetVehicleHandlingFloat(VehiclePedIsIn, "CHandlingData", "fDeformationDamageMult", kmh);
-                    API.SetVehicleHandlingFloat(VehiclePedIsIn, "CHandlingData", "fWeaponDamageMult", 0.2f);
+                    float deformationMultiplier = speed / 2.5f;
+                    API.SetVehicleHandlingFloat(playerVehicle, "CHandlingData", "fDeformationDamageMult", deformationMultiplier);
+                    API.SetVehicleHandlingFloat(playerVehicle, "CHandlingData", "fWeaponDamageMult", 0.2f);
 
                     // Oil level down over time
                     float oilDown = 0.00001f * ((1000.0f - vehicle.EngineHealth) / 1000);
@@ -243,7 +243,7 @@ namespace MyResource
                     {
                         vehicle.EnginePowerMultiplier = 0.3f;
                         vehicle.EngineTorqueMultiplier = 0.3f;
-                        API.SetVehicleEngineTemperature(VehiclePedIsIn, engineTemp + 0.01f);
+                        API.SetVehicleEngineTemperature(playerVehicle, engineTemp + 0.01f);
                     }
 
                     if (vehicle.EngineHealth < 500.0f && vehicle.IsEngineRunning)
@@ -321,7 +321,7 @@ namespace MyResource
                 
             }
 
-            API.SetVehicleCanDeformWheels(VehiclePedIsIn, true);
+            API.SetVehicleCanDeformWheels(playerVehicle, true);
             engineHealth = vehicle.EngineHealth;
             bodyHealth = vehicle.BodyHealth;
         }
@@ -330,8 +330,8 @@ namespace MyResource
         {
             Random rnd = new Random();
             // Picks 0–4. Case 2 sets no flag.
-            int caseSwitch = rnd.Next(0, 5);
-            switch (caseSwitch)
+            int failType = rnd.Next(0, 5);
+            switch (failType)
             {
                 case 0: //Overheat
                     overheat = true;

@@ -12,9 +12,9 @@ namespace MyResource
         public void WriteUI(bool IsSeatBelt, bool seatBeltState, bool cruiseControl)
         {
             int vehicleId = GetVehiclePedIsIn(GetPlayerPed(-1), false);
-            // Speed is in metres per second, so multiplying by 3.6 gives km/h despite the name; 20
+            // Speed is in metres per second, so multiplying by 3.6 gives km/h; 20
             // m/s shows as 72.
-            float mph = Game.PlayerPed.CurrentVehicle.Speed * 3.6f;
+            float kmh = Game.PlayerPed.CurrentVehicle.Speed * 3.6f;
             float fuelLevel = GetVehicleFuelLevel(vehicleId);
             float oilLevel = GetVehicleOilLevel(vehicleId);
             int gear = GetVehicleCurrentGear(vehicleId);
@@ -41,7 +41,7 @@ namespace MyResource
 
 
             // Floor truncates the value, so 72.9 shows as 72.
-            AddText(Math.Floor(mph).ToString(), 1f, new Vector2(0.9f, 0.85f));
+            AddText(Math.Floor(kmh).ToString(), 1f, new Vector2(0.9f, 0.85f));
             AddText("KM/H", 0.4f, new Vector2(0.95f, 0.87f));
 
             AddText("Gear:", 0.4f, new Vector2(0.9f, 0.82f));

@@ -38,16 +38,16 @@ namespace MyResource
         public void RSMenu(float money) {
             int vehicle = CitizenFX.Core.Native.API.GetVehiclePedIsIn(CitizenFX.Core.Native.API.GetPlayerPed(-1), false);
 
-            List<string> menuItemsC = new List<string>();
+            List<string> menuRows = new List<string>();
             if (menuIndex[0] == 0)
             {
                 for (int i = 0; i < menuItems.Count; i++)
                 {
                     string item = menuItems[i];
-                    menuItemsC.Add(item);
+                    menuRows.Add(item);
 
                 }
-                Menu.CreateMenu("Repair Shop", menuItemsC, menuIndex[1]);
+                Menu.CreateMenu("Repair Shop", menuRows, menuIndex[1]);
 
                 if (IsControlJustReleased(1, 69))
                 {
@@ -149,11 +149,11 @@ namespace MyResource
                                 item += GetVehicleModColor_2Name(vehicle);
                             break;
                     }
-                    menuItemsC.Add(item);
+                    menuRows.Add(item);
 
                 }
 
-                Menu.CreateMenu("Repair Shop", menuItemsC, menuIndex[1]);
+                Menu.CreateMenu("Repair Shop", menuRows, menuIndex[1]);
 
                 if (IsControlJustReleased(1, 69))
                 {
@@ -232,15 +232,15 @@ namespace MyResource
             }
             else if (menuIndex[0] == 2)
             {
-                List<string> menuItems2 = new List<string>();
+                List<string> modRows = new List<string>();
                 int MenuTypesCount;
 
                 if (currentVehMods.Count == 0)
                 {
                     CitizenFX.Core.Vehicle veh = Game.PlayerPed.CurrentVehicle;
-                    for (int z = 0; z < 50; z++)
+                    for (int modType = 0; modType < 50; modType++)
                     {
-                        if (GetNumVehicleMods(vehicle, z) > 0)
+                        if (GetNumVehicleMods(vehicle, modType) > 0)
                         {
                             if (veh.ClassType == VehicleClass.Compacts ||
                                  veh.ClassType == VehicleClass.Coupes ||
@@ -254,11 +254,11 @@ namespace MyResource
                                  veh.ClassType == VehicleClass.Vans
                     )
                             {
-                                currentVehMods.Add(VehicleMods.modsCar[z].modType, VehicleMods.modsCar[z].modName);
+                                currentVehMods.Add(VehicleMods.modsCar[modType].modType, VehicleMods.modsCar[modType].modName);
                             }
                             else if (veh.ClassType == VehicleClass.Motorcycles)
                             {
-                                currentVehMods.Add(VehicleMods.modsMotorcycle[z].modType, VehicleMods.modsMotorcycle[z].modName);
+                                currentVehMods.Add(VehicleMods.modsMotorcycle[modType].modType, VehicleMods.modsMotorcycle[modType].modName);
                             }
                         }
 
@@ -276,45 +276,45 @@ namespace MyResource
                         row = (row % (MenuTypesCount + 2) + MenuTypesCount + 2) % (MenuTypesCount + 2);
                     if(row == -1)
                     {
-                        menuItems2.Add("Repaint");
+                        modRows.Add("Repaint");
                     }
                     else if (row == -2)
                     {
-                        menuItems2.Add("Fix Vehicle");
+                        modRows.Add("Fix Vehicle");
                     }
                     else if (row == -3)
                     {
-                        menuItems2.Add(currentVehMods.ElementAt(MenuTypesCount - 1).Value + "  " +
+                        modRows.Add(currentVehMods.ElementAt(MenuTypesCount - 1).Value + "  " +
                         GetLabelText(GetModTextLabel(vehicle, currentVehMods.ElementAt(MenuTypesCount - 1).Key, GetVehicleMod(vehicle, currentVehMods.ElementAt(MenuTypesCount - 1).Key))) + "     " +
                         string.Format("{0}/{1}", GetVehicleMod(vehicle, currentVehMods.ElementAt(MenuTypesCount - 1).Key) + 1, GetNumVehicleMods(vehicle, currentVehMods.ElementAt(MenuTypesCount - 1).Key)));
                     }
                     else if (row == -4)
                     {
-                        menuItems2.Add(currentVehMods.ElementAt(MenuTypesCount - 2).Value + "  " +
+                        modRows.Add(currentVehMods.ElementAt(MenuTypesCount - 2).Value + "  " +
                         GetLabelText(GetModTextLabel(vehicle, currentVehMods.ElementAt(MenuTypesCount - 2).Key, GetVehicleMod(vehicle, currentVehMods.ElementAt(MenuTypesCount - 2).Key))) + "     " +
                         string.Format("{0}/{1}", GetVehicleMod(vehicle, currentVehMods.ElementAt(MenuTypesCount - 2).Key) + 1, GetNumVehicleMods(vehicle, currentVehMods.ElementAt(MenuTypesCount - 2).Key)));
                     }
                     else if (row == MenuTypesCount)
                     {
-                        menuItems2.Add("Fix Vehicle");
+                        modRows.Add("Fix Vehicle");
                     }
                     else if (row == MenuTypesCount + 1)
                     {
-                        menuItems2.Add("Repaint");
+                        modRows.Add("Repaint");
                     }
                     else if (row > MenuTypesCount + 1) {
-                        int Index = row - MenuTypesCount - 2;
-                        menuItems2.Add(currentVehMods.ElementAt(Index).Value + "  " +
-                        GetLabelText(GetModTextLabel(vehicle, currentVehMods.ElementAt(Index).Key, GetVehicleMod(vehicle, currentVehMods.ElementAt(Index).Key))) + "     " +
-                        string.Format("{0}/{1}", GetVehicleMod(vehicle, currentVehMods.ElementAt(Index).Key) + 1, GetNumVehicleMods(vehicle, currentVehMods.ElementAt(Index).Key)));
+                        int modIndex = row - MenuTypesCount - 2;
+                        modRows.Add(currentVehMods.ElementAt(modIndex).Value + "  " +
+                        GetLabelText(GetModTextLabel(vehicle, currentVehMods.ElementAt(modIndex).Key, GetVehicleMod(vehicle, currentVehMods.ElementAt(modIndex).Key))) + "     " +
+                        string.Format("{0}/{1}", GetVehicleMod(vehicle, currentVehMods.ElementAt(modIndex).Key) + 1, GetNumVehicleMods(vehicle, currentVehMods.ElementAt(modIndex).Key)));
                     }
                     else {
-                        menuItems2.Add(currentVehMods.ElementAt(row).Value + "  " +
+                        modRows.Add(currentVehMods.ElementAt(row).Value + "  " +
                         GetLabelText(GetModTextLabel(vehicle, currentVehMods.ElementAt(row).Key, GetVehicleMod(vehicle, currentVehMods.ElementAt(row).Key))) + "     " +
                         string.Format("{0}/{1}", GetVehicleMod(vehicle, currentVehMods.ElementAt(row).Key) + 1, GetNumVehicleMods(vehicle, currentVehMods.ElementAt(row).Key)));
                     }
                 }
-                Menu.CreateMenu("Repair Shop", menuItems2, 4);
+                Menu.CreateMenu("Repair Shop", modRows, 4);
 
                 if (IsControlJustReleased(1, 69))
                 {

@@ -389,11 +389,11 @@ namespace MyResource
         }
 
         [EventHandler("Client:LoadData")]
-        public void GetData(bool _admin, float bank, float cash)
+        public void GetData(bool admin, float bank, float cash)
         {
             playerData.bank = bank;
             playerData.cash = cash;
-            playerData.admin = _admin;
+            playerData.admin = admin;
         }
 
         [EventHandler("Client:GetShops")]

@@ -107,9 +107,9 @@ namespace MyResource
 
 		private void VehicleHealth(Vehicle vehicle)
 		{
-			int player = GetVehiclePedIsIn(GetPlayerPed(-1), false);
-			float eTemp = GetVehicleEngineTemperature(player);
-			float oil = GetVehicleOilLevel(player);
+			int playerVehicle = GetVehiclePedIsIn(GetPlayerPed(-1), false);
+			float eTemp = GetVehicleEngineTemperature(playerVehicle);
+			float oil = GetVehicleOilLevel(playerVehicle);
 
 			// On the first frame in a vehicle, engineHealth and bodyHealth still hold the previous
 			// vehicle's values, so no damage is applied until both have been sampled for this one.
@@ -119,32 +119,32 @@ namespace MyResource
 				if (engineHealth >= vehicle.EngineHealth)
 				{
 					float speed = vehicle.Speed;
-					float engineHealthTemp = engineHealth - vehicle.EngineHealth;
-					float bodyHealthTemp = bodyHealth - vehicle.BodyHealth;
+					float engineDelta = engineHealth - vehicle.EngineHealth;
+					float bodyDelta = bodyHealth - vehicle.BodyHealth;
 					// Only body loss is multiplied: an engine drop of 10 plus a body drop of 5
 					// gives 10 + 5 * 20 = 110.
-					float temp = engineHealthTemp + bodyHealthTemp * damageMultiplier;
+					float healthDelta = engineDelta + bodyDelta * damageMultiplier;
 
-					if (temp < 0f)
+					if (healthDelta < 0f)
 					{
-						temp = 0f;
+						healthDelta = 0f;
 					}
 
 					// Speed is in m/s, so speed * 3.6 / 50 is km/h over 50: at 25 m/s (90 km/h)
 					// the 110 above becomes 198.
-					vehicle.EngineHealth -= temp * (speed * 3.6f / 50f);
+					vehicle.EngineHealth -= healthDelta * (speed * 3.6f / 50f);
 					// Keeps engine health from reaching zero or below.
 					if (vehicle.EngineHealth <= 0.9f)
 						vehicle.EngineHealth = 1f;
 
-					vehicle.BodyHealth -= temp * (speed * 3.6f / 50f);
+					vehicle.BodyHealth -= healthDelta * (speed * 3.6f / 50f);
 
 					float fDeformationDamageMult = speed / 2.5f;
 
 					if (overrideHandlings)
 					{
-						SetVehicleHandlingFloat(player, "CHandlingData", "fDeformationDamageMult", fDeformationDamageMult);
-						SetVehicleHandlingFloat(player, "CHandlingData", "fWeaponDamageMult", 0.2f);
+						SetVehicleHandlingFloat(playerVehicle, "CHandlingData", "fDeformationDamageMult", fDeformationDamageMult);
+						SetVehicleHandlingFloat(playerVehicle, "CHandlingData", "fWeaponDamageMult", 0.2f);
 					}
 
 					// Grows linearly with missing engine health, reaching 0.00001 per frame at
@@ -163,7 +163,7 @@ namespace MyResource
 					{
 						vehicle.EnginePowerMultiplier = 0.3f;
 						vehicle.EngineTorqueMultiplier = 0.3f;
-						SetVehicleEngineTemperature(player, eTemp + 0.01f);
+						SetVehicleEngineTemperature(playerVehicle, eTemp + 0.01f);
 					}
 
 					if (vehicle.EngineHealth < 500 && vehicle.IsEngineRunning)
@@ -240,7 +240,7 @@ namespace MyResource
 			}
 
 			// Runs every frame, even in frames where no damage was applied.
-			SetVehicleCanDeformWheels(player, true);
+			SetVehicleCanDeformWheels(playerVehicle, true);
 			engineHealth = vehicle.EngineHealth;
 			bodyHealth = vehicle.BodyHealth;
 		}
@@ -248,9 +248,9 @@ namespace MyResource
 		private void EngineFailure(Vehicle vehicle)
 		{
 			Random rnd = new Random();
-			int temp = rnd.Next(0, 5);
+			int failType = rnd.Next(0, 5);
 
-			switch (temp)
+			switch (failType)
 			{
 				case 0:overheat = true;
 					break;

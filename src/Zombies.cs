@@ -23,11 +23,11 @@ namespace MyResource
             ZombieGroup = "ZOMBIE";
             rand = new System.Random();
 
-            uint xd = 0; uint sg = 0; uint mi = 0;
+            uint zombieGroupHash = 0; uint survivorGroupHash = 0; uint militaryGroupHash = 0;
 
-            AddRelationshipGroup(ZombieGroup, ref xd);
-            AddRelationshipGroup(SurvivorGroup, ref sg);
-            AddRelationshipGroup(MilitaryGroup, ref mi);
+            AddRelationshipGroup(ZombieGroup, ref zombieGroupHash);
+            AddRelationshipGroup(SurvivorGroup, ref survivorGroupHash);
+            AddRelationshipGroup(MilitaryGroup, ref militaryGroupHash);
 
             // Zombie / Player (4) (Dislike), Zombie / Survivor (5) (Enemy)
             SetRelationshipBetweenGroups(4, (uint)GetHashKey(ZombieGroup), (uint)GetHashKey(PlayerGroup));
@@ -93,25 +93,25 @@ namespace MyResource
                     System.Random rand = new System.Random();
                     System.Random rand1 = new System.Random();
                     int chance = rand.Next(0, 100);
-                    var n = Game.Player.Character;
-                    Vector3 position = GetEntityCoords(n.Handle, false);
+                    var playerPed = Game.Player.Character;
+                    Vector3 position = GetEntityCoords(playerPed.Handle, false);
 
                     // Each axis is offset 30 to 99 units from the player with a random sign. The
                     // spawn point therefore sits inside a square ring around the player and never
                     // closer than 30 units on either axis.
-                    float d1 = (int)rand1.Next(30, 100);
-                    if (Zombies.rand.Next(0, 100) <= 50) d1 *= -1f;
-                    float d2 = (int)rand1.Next(30, 100);
-                    if (Zombies.rand.Next(0, 100) <= 50) d2 *= -1f;
+                    float offsetX = (int)rand1.Next(30, 100);
+                    if (Zombies.rand.Next(0, 100) <= 50) offsetX *= -1f;
+                    float offsetY = (int)rand1.Next(30, 100);
+                    if (Zombies.rand.Next(0, 100) <= 50) offsetY *= -1f;
 
-                    position.X = position.X + d1;
-                    position.Y = position.Y + d2;
-                    float Z = 0f;
+                    position.X = position.X + offsetX;
+                    position.Y = position.Y + offsetY;
+                    float groundZ = 0f;
                     // The ground probe starts 50 units above the player's height so that it can
-                    // find ground on higher terrain at the offset point. If no ground is found, Z
+                    // find ground on higher terrain at the offset point. If no ground is found, groundZ
                     // stays 0.
-                    GetGroundZFor_3dCoord(position.X, position.Y, position.Z + 50f, ref Z, false);
-                    var coords = new Vector3(position.X, position.Y, Z);
+                    GetGroundZFor_3dCoord(position.X, position.Y, position.Z + 50f, ref groundZ, false);
+                    var coords = new Vector3(position.X, position.Y, groundZ);
                     // coords is pre-filled with the ground point. The safe-coordinate search is
                     // run from the unadjusted position and may overwrite it.
                     GetSafeCoordForPed(position.X, position.Y, position.Z, true, ref coords, 16);
@@ -213,7 +213,7 @@ namespace MyResource
                 int index = -1;
                 // If no ped is found, index is not guaranteed to be valid, yet the loop body still
                 // runs once with it.
-                int FindPed = FindFirstPed(ref index);
+                int findHandle = FindFirstPed(ref index);
 
                 int player = GetPlayerPed(-1);
 
@@ -261,8 +261,8 @@ namespace MyResource
                                 // Contact damage falls with distance: 10 at 0 units and 5.5 at 1.5
                                 // units, rounded by Convert. Inside a vehicle the base is 5,
                                 // giving 5 down to 0.5, which rounds to 0.
-                                int h = Convert.ToInt32(10f - (distance * 3));
-                                if (IsPedInAnyVehicle(player, false)) h = Convert.ToInt32(5f - (distance * 3));
+                                int damage = Convert.ToInt32(10f - (distance * 3));
+                                if (IsPedInAnyVehicle(player, false)) damage = Convert.ToInt32(5f - (distance * 3));
 
                                 if (!IsPedRagdoll(index) && !IsPedGettingUp(index))
                                 {
@@ -286,7 +286,7 @@ namespace MyResource
                                         }
 
                                         TaskPlayAnim(index, "melee@unarmed@streamed_core_fps", "ground_attack_0_psycho", 8f, 1f, -1, 48, 0.001f, false, false, false);
-                                        ApplyDamageToPed(player, h, true);
+                                        ApplyDamageToPed(player, damage, true);
                                     }
                                 }
                             }
@@ -375,8 +375,8 @@ namespace MyResource
                             }
                         }
                     }
-                } while (FindNextPed(FindPed, ref index));
-                EndFindPed(FindPed);
+                } while (FindNextPed(findHandle, ref index));
+                EndFindPed(findHandle);
             }
 
             await Delay(10);
@@ -690,7 +690,7 @@ namespace MyResource
         public static PedHash GetHash(bool random, bool zombie, int pedHashIndex = 0)
         {
             // Peds that can spawn as zombies
-            List<PedHash> zomb = new List<PedHash>()
+            List<PedHash> zombieHashes = new List<PedHash>()
             {
                 unchecked((PedHash)(-1244692252)),
                 unchecked((PedHash)(-1332260293)),
@@ -713,7 +713,7 @@ namespace MyResource
             };
 
             // Peds that can spawn as survivors
-            List<PedHash> survive = new List<PedHash>()
+            List<PedHash> survivorHashes = new List<PedHash>()
             {
                 unchecked((PedHash)(-520477356)),
                 (PedHash)1825562762,
@@ -748,12 +748,12 @@ namespace MyResource
             {
                 // If random is false, the caller's pedHashIndex is used directly and must be
                 // inside the chosen list.
-                if (zombie) pedHashIndex = rand.Next(0, zomb.Count);
-                else pedHashIndex = rand.Next(0, survive.Count);
+                if (zombie) pedHashIndex = rand.Next(0, zombieHashes.Count);
+                else pedHashIndex = rand.Next(0, survivorHashes.Count);
             }
 
-            if (zombie) return zomb[pedHashIndex];
-            else return survive[pedHashIndex];
+            if (zombie) return zombieHashes[pedHashIndex];
+            else return survivorHashes[pedHashIndex];
         }
         public void Items(int itemID)
         {

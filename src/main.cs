@@ -136,7 +136,7 @@ namespace MyResource
                     break;
                 case 1:
                     {
-                        Vector3 pPos = API.GetEntityCoords(API.GetPlayerPed(-1), false);
+                        Vector3 playerPosition = API.GetEntityCoords(API.GetPlayerPed(-1), false);
                         int closestHospital = 0;
                         float closestDistance = -1;
                         // Linear scan over the hospitals. The first entry sets the starting
@@ -146,12 +146,12 @@ namespace MyResource
                         {
                             if (closestDistance<0)
                             {
-                                closestDistance = Vector3.Distance(pPos, Hospitals.ElementAt(i).Key);
+                                closestDistance = Vector3.Distance(playerPosition, Hospitals.ElementAt(i).Key);
                             } else
                             {
-                                if (Vector3.Distance(pPos, Hospitals.ElementAt(i).Key) < closestDistance)
+                                if (Vector3.Distance(playerPosition, Hospitals.ElementAt(i).Key) < closestDistance)
                                 {
-                                    closestDistance = Vector3.Distance(pPos, Hospitals.ElementAt(i).Key);
+                                    closestDistance = Vector3.Distance(playerPosition, Hospitals.ElementAt(i).Key);
                                     closestHospital = i;
                                 }
                             }

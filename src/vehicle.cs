@@ -40,21 +40,21 @@ namespace MyResource
 
 		public void InVehicle(Action callback)
 		{
-			Vehicle playerLast = Game.PlayerPed.CurrentVehicle;
-			VehicleFailure tmp = new VehicleFailure(playerLast);
+			Vehicle currentVehicle = Game.PlayerPed.CurrentVehicle;
+			VehicleFailure tmp = new VehicleFailure(currentVehicle);
 			// Each vehicle gets one failure record the first time the player sits in it.
-			if (!vehicles.Exists(f => f.vehicle == playerLast))
+			if (!vehicles.Exists(f => f.vehicle == currentVehicle))
 				vehicles.Add(tmp);
 
 			// On switching vehicles, the failure flags are reloaded from that vehicle's record so
 			// they follow the car, not the player.
-			if (playerLast != lastVehicle )
+			if (currentVehicle != lastVehicle )
 			{
 				callback();
 				
 				foreach(VehicleFailure f in vehicles)
 				{
-					if (f.vehicle == playerLast)
+					if (f.vehicle == currentVehicle)
 					{
 						engineFailure = f.engineFailure;
 						ignitionFailure = f.ignitionFailure;
@@ -65,11 +65,11 @@ namespace MyResource
 				
 			}
 			
-			VehicleHealth(playerLast);
+			VehicleHealth(currentVehicle);
 			// Writes this frame's flags back into the current vehicle's record.
-			SaveData(playerLast);
+			SaveData(currentVehicle);
 
-			lastVehicle = playerLast;
+			lastVehicle = currentVehicle;
 			if (menuOpen && IsControlJustReleased(1, (int)Control.VehicleAttack))
 			{
 				if (Game.PlayerPed.CurrentVehicle.GetPedOnSeat(VehicleSeat.Driver) ==  Game.PlayerPed)
@@ -78,13 +78,13 @@ namespace MyResource
 					{
 						case 0:
 							{
-								if (!playerLast.IsEngineRunning && Game.PlayerPed.CurrentVehicle.GetPedOnSeat(VehicleSeat.Driver) == Game.PlayerPed)
+								if (!currentVehicle.IsEngineRunning && Game.PlayerPed.CurrentVehicle.GetPedOnSeat(VehicleSeat.Driver) == Game.PlayerPed)
 								{
-									playerLast.IsEngineRunning = true;
+									currentVehicle.IsEngineRunning = true;
 								}
-								else if (playerLast.IsEngineRunning && Game.PlayerPed.CurrentVehicle.GetPedOnSeat(VehicleSeat.Driver) == Game.PlayerPed)
+								else if (currentVehicle.IsEngineRunning && Game.PlayerPed.CurrentVehicle.GetPedOnSeat(VehicleSeat.Driver) == Game.PlayerPed)
 								{
-									playerLast.IsEngineRunning = false;
+									currentVehicle.IsEngineRunning = false;
 								}
 								break;
 							}

@@ -9,8 +9,8 @@ namespace MyResource
     {
         #region variables
         public static Vector2 MenuPosition = new Vector2(0.85f, 0.3f);
-        public static Vector4 MenuColor = new Vector4(10f, 10f, 10f, 150f) { };
-        public static Vector4 HeaderColor = new Vector4(150f, 10f, 10f, 150f) { };
+        public static Vector4 MenuColor = new Vector4(10f, 10f, 10f, 150f);
+        public static Vector4 HeaderColor = new Vector4(150f, 10f, 10f, 150f);
         #endregion
         public static void CreateMenu(string Header, List<string> objects, int selectedObject)
         {

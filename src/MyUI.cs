@@ -49,7 +49,7 @@ namespace MyResource
 
             AddText("Turbo", 0.5f, new Vector2(0.17f, 0.815f));
             AddText("Pressure: ", 0.3f, new Vector2(0.215f, 0.83f));
-            AddText(turboPressure.ToString("0.0").ToString(), 0.65f, new Vector2(0.23f, 0.8f));
+            AddText(turboPressure.ToString("0.0"), 0.65f, new Vector2(0.23f, 0.8f));
 
 
             AddText("Heat: ", 0.5f, new Vector2(0.17f, 0.865f));

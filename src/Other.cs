@@ -36,15 +36,14 @@ namespace MyResource
         public Dictionary<int, string> currentVehMods = new Dictionary<int, string>();
 
         public void RSMenu(float money) {
-            int vehicle = CitizenFX.Core.Native.API.GetVehiclePedIsIn(CitizenFX.Core.Native.API.GetPlayerPed(-1), false);
+            int vehicle = GetVehiclePedIsIn(GetPlayerPed(-1), false);
 
             List<string> menuRows = new List<string>();
             if (menuIndex[0] == 0)
             {
                 for (int i = 0; i < menuItems.Count; i++)
                 {
-                    string item = menuItems[i];
-                    menuRows.Add(item);
+                    menuRows.Add(menuItems[i]);
 
                 }
                 Menu.CreateMenu("Repair Shop", menuRows, menuIndex[1]);
@@ -54,7 +53,7 @@ namespace MyResource
                     switch (menuIndex[1])
                     {
                         case 0:
-                            if (CitizenFX.Core.Game.PlayerPed.CurrentVehicle.EngineHealth >= 999.0f) {
+                            if (Game.PlayerPed.CurrentVehicle.EngineHealth >= 999.0f) {
                                 UI.Notification("Engine is already fine");
                                 break;
                             }
@@ -237,7 +236,7 @@ namespace MyResource
 
                 if (currentVehMods.Count == 0)
                 {
-                    CitizenFX.Core.Vehicle veh = Game.PlayerPed.CurrentVehicle;
+                    Vehicle veh = Game.PlayerPed.CurrentVehicle;
                     for (int modType = 0; modType < 50; modType++)
                     {
                         if (GetNumVehicleMods(vehicle, modType) > 0)
@@ -353,7 +352,7 @@ namespace MyResource
         }
 
         public bool IsPedInShop(List<RepairShop> shops) {
-            Vector3 pedPosition = CitizenFX.Core.Game.PlayerPed.Position;
+            Vector3 pedPosition = Game.PlayerPed.Position;
             foreach (RepairShop shop in shops)
             {
                 if (GetDistanceBetweenCoords(pedPosition.X, pedPosition.Y, pedPosition.Z,
@@ -370,7 +369,7 @@ namespace MyResource
         }
 
         public void RepairEngine() {
-            int ped = CitizenFX.Core.Native.API.GetPlayerPed(-1);
+            int ped = GetPlayerPed(-1);
             int vehicle = GetVehiclePedIsIn(ped, false);
             float oilLevel = GetVehicleOilLevel(vehicle);
             SetVehicleEngineHealth(vehicle, 1000.0f);
@@ -378,29 +377,28 @@ namespace MyResource
         }
 
         public void RepairBody() {
-            int ped = CitizenFX.Core.Native.API.GetPlayerPed(-1);
+            int ped = GetPlayerPed(-1);
             int vehicle = GetVehiclePedIsIn(ped, false);
             float oilLevel = GetVehicleOilLevel(vehicle);
-            float engine = CitizenFX.Core.Game.PlayerPed.CurrentVehicle.EngineHealth;
-            CitizenFX.Core.Game.PlayerPed.CurrentVehicle.Repair();
+            float engine = Game.PlayerPed.CurrentVehicle.EngineHealth;
+            Game.PlayerPed.CurrentVehicle.Repair();
             SetVehicleEngineHealth(vehicle, engine);
             SetVehicleOilLevel(vehicle, oilLevel);
         }
 
         public void FillOil() {
-            int ped = CitizenFX.Core.Native.API.GetPlayerPed(-1);
+            int ped = GetPlayerPed(-1);
             int vehicle = GetVehiclePedIsIn(ped, false);
             SetVehicleOilLevel(vehicle, GetVehicleHandlingFloat(vehicle, "CHandlingData", "fOilVolume"));
         }
 
         public float GetOilLevel()
         {
-            int ped = CitizenFX.Core.Native.API.GetPlayerPed(-1);
+            int ped = GetPlayerPed(-1);
             int vehicle = GetVehiclePedIsIn(ped, false);
             float oil = GetVehicleOilLevel(vehicle);
             float tankSize = GetVehicleHandlingFloat(vehicle, "CHandlingData", "fOilVolume");
-            float oilPercentage = (100.0f / tankSize * oil);
-            return oilPercentage;
+            return 100.0f / tankSize * oil;
         }
 
         public void PaintVehicle(int vehicle, bool color1, int paintType, int color, int pearlescentColor) {

@@ -311,7 +311,6 @@ namespace MyResource
                 {
                     if (carShop.EnterCarShop(carDealers) != null && !cardealerMenu)
                     {
-                        currentDealer = new CarDealer();
                         currentDealer = carShop.EnterCarShop(carDealers);
                         carShop.lastSpawn = currentDealer.spawn;
                         cardealerMenu = true;
@@ -407,7 +406,6 @@ namespace MyResource
                 {
                     if (shop.position == shopPos)
                     {
-                        shop.position = shopPos;
                         newShop = false;
                         break;
                     }
@@ -428,7 +426,6 @@ namespace MyResource
                 {
                     if (shop.position == shopPos)
                     {
-                        shop.position = shopPos;
                         shop.spawn = spawnPos;
                         shop.heading = heading;
                         newShop = false;
@@ -439,8 +436,6 @@ namespace MyResource
                 if (newShop)
                 {
                     CarDealer d = new CarDealer() { shopID = shopID, position = shopPos, heading = heading, spawn = spawnPos };
-                    d.position = shopPos;
-                    d.spawn = spawnPos;
                     carDealers.Add(d);
                     Debug.WriteLine("Car dealer " + shopPos.ToString());
                 }

@@ -233,7 +233,6 @@ namespace MyResource
                     GiveWeaponToPed(ped, 883325847, 100, false, false);
                     break;
             }
-            return;
         }
 
         public static PedHash GetHash(bool random, bool zombie, int pedHashIndex = 0)

@@ -7,16 +7,16 @@ namespace MyResource
     class UI : BaseScript
     {
         public static void WriteVehicleUI(bool IsSeatBelt, bool seatBeltState, bool cruiseControl) {
-            int vehicle = CitizenFX.Core.Native.API.GetVehiclePedIsIn(CitizenFX.Core.Native.API.GetPlayerPed(-1), false);
+            int vehicle = GetVehiclePedIsIn(GetPlayerPed(-1), false);
 
             // Speed in km/h
-            float speed = CitizenFX.Core.Game.PlayerPed.CurrentVehicle.Speed * 3.6f;
+            float speed = Game.PlayerPed.CurrentVehicle.Speed * 3.6f;
 
-            float fuelLevel = CitizenFX.Core.Native.API.GetVehicleFuelLevel(vehicle);
-            float oilLevel = CitizenFX.Core.Native.API.GetVehicleOilLevel(vehicle);
-            int gear = CitizenFX.Core.Native.API.GetVehicleCurrentGear(vehicle);
-            float heat = CitizenFX.Core.Native.API.GetVehicleEngineTemperature(vehicle);
-            float boost = CitizenFX.Core.Native.API.GetVehicleTurboPressure(vehicle);
+            float fuelLevel = GetVehicleFuelLevel(vehicle);
+            float oilLevel = GetVehicleOilLevel(vehicle);
+            int gear = GetVehicleCurrentGear(vehicle);
+            float heat = GetVehicleEngineTemperature(vehicle);
+            float boost = GetVehicleTurboPressure(vehicle);
 
             if (IsSeatBelt) {
                 string seatBeltText = "~g~SEATBELT";
@@ -37,7 +37,7 @@ namespace MyResource
 
             AddText("Turbo", 0.5f, new Vector2(0.17f, 0.815f));
             AddText("Pressure: ", 0.3f, new Vector2(0.215f, 0.83f));
-            AddText(boost.ToString("0.0").ToString(), 0.65f, new Vector2(0.23f, 0.8f));
+            AddText(boost.ToString("0.0"), 0.65f, new Vector2(0.23f, 0.8f));
 
             AddText("Heat: ", 0.5f, new Vector2(0.17f, 0.865f));
             AddText(Math.Floor(heat).ToString(), 0.65f, new Vector2(0.23f, 0.85f));

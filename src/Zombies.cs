@@ -13,7 +13,7 @@ namespace MyResource
     {
         bool zombieMode = true;
         string PlayerGroup; string SurvivorGroup; string MilitaryGroup; string ZombieGroup;  
-        int spawnDelay; static System.Random rand;
+        int spawnDelay; static Random rand;
 
         public Zombies()
         {
@@ -21,7 +21,7 @@ namespace MyResource
             SurvivorGroup = "SURVIVOR";
             MilitaryGroup = "MILITARY";
             ZombieGroup = "ZOMBIE";
-            rand = new System.Random();
+            rand = new Random();
 
             uint zombieGroupHash = 0; uint survivorGroupHash = 0; uint militaryGroupHash = 0;
 
@@ -90,26 +90,25 @@ namespace MyResource
                     // Framework both can pick up the same time-based seed and return matching
                     // sequences, so the weapon roll and the offset magnitudes are not independent
                     // of the chance roll.
-                    System.Random rand = new System.Random();
-                    System.Random rand1 = new System.Random();
+                    Random rand = new Random();
+                    Random rand1 = new Random();
                     int chance = rand.Next(0, 100);
-                    var playerPed = Game.Player.Character;
-                    Vector3 position = GetEntityCoords(playerPed.Handle, false);
+                    Vector3 position = GetEntityCoords(Game.Player.Character.Handle, false);
 
                     // Each axis is offset 30 to 99 units from the player with a random sign. The
                     // spawn point therefore sits inside a square ring around the player and never
                     // closer than 30 units on either axis.
-                    float offsetX = (int)rand1.Next(30, 100);
+                    float offsetX = rand1.Next(30, 100);
                     if (Zombies.rand.Next(0, 100) <= 50) offsetX *= -1f;
-                    float offsetY = (int)rand1.Next(30, 100);
+                    float offsetY = rand1.Next(30, 100);
                     if (Zombies.rand.Next(0, 100) <= 50) offsetY *= -1f;
 
                     position.X = position.X + offsetX;
                     position.Y = position.Y + offsetY;
                     float groundZ = 0f;
                     // The ground probe starts 50 units above the player's height so that it can
-                    // find ground on higher terrain at the offset point. If no ground is found, groundZ
-                    // stays 0.
+                    // find ground on higher terrain at the offset point. If no ground is found,
+                    // groundZ stays 0.
                     GetGroundZFor_3dCoord(position.X, position.Y, position.Z + 50f, ref groundZ, false);
                     var coords = new Vector3(position.X, position.Y, groundZ);
                     // coords is pre-filled with the ground point. The safe-coordinate search is
@@ -239,7 +238,7 @@ namespace MyResource
                             // Task 379 active on a live zombie makes it drop its current tasks and
                             // config flag 100, then go back to wandering. This has priority over a
                             // new chase.
-                            if (GetIsTaskActive(index, 379) == true && !IsPedDeadOrDying(index, true))
+                            if (GetIsTaskActive(index, 379) && !IsPedDeadOrDying(index, true))
                             {
                                 SetPedConfigFlag(index, 100, false);
                                 ClearPedTasks(index);
@@ -280,7 +279,7 @@ namespace MyResource
                                         // loads, the whole sweep stalls on this ped.
                                         RequestAnimSet("melee@unarmed@streamed_core_fps");
 
-                                        while (!API.HasAnimSetLoaded("melee@unarmed@streamed_core_fps"))
+                                        while (!HasAnimSetLoaded("melee@unarmed@streamed_core_fps"))
                                         {
                                             await Delay(1);
                                         }
@@ -331,7 +330,7 @@ namespace MyResource
 
                             RequestAnimSet("move_m@drunk@verydrunk");
 
-                            while (!API.HasAnimSetLoaded("move_m@drunk@verydrunk"))
+                            while (!HasAnimSetLoaded("move_m@drunk@verydrunk"))
                             {
                                 await Delay(1);
                             }

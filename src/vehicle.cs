@@ -41,10 +41,9 @@ namespace MyResource
 		public void InVehicle(Action callback)
 		{
 			Vehicle currentVehicle = Game.PlayerPed.CurrentVehicle;
-			VehicleFailure tmp = new VehicleFailure(currentVehicle);
 			// Each vehicle gets one failure record the first time the player sits in it.
 			if (!vehicles.Exists(f => f.vehicle == currentVehicle))
-				vehicles.Add(tmp);
+				vehicles.Add(new VehicleFailure(currentVehicle));
 
 			// On switching vehicles, the failure flags are reloaded from that vehicle's record so
 			// they follow the car, not the player.
@@ -188,7 +187,7 @@ namespace MyResource
 
 				if (vehicle.EngineHealth < 300 && vehicle.IsEngineRunning)
 				{
-					SetVehicleEngineTemperature(playervehicle, engineTemp + (0.01f));
+					SetVehicleEngineTemperature(playervehicle, engineTemp + 0.01f);
 					vehicle.EnginePowerMultiplier = 0.3f;
 					vehicle.EngineTorqueMultiplier = 0.3f;
 				}
@@ -203,7 +202,7 @@ namespace MyResource
 
 				if (vehicle.EngineHealth < 600 && vehicle.IsEngineRunning)
 				{
-					vehicle.OilLevel -= (oilLevelMultiplier);
+					vehicle.OilLevel -= oilLevelMultiplier;
 				}
 				else if(vehicle.EngineHealth >= 600)
 				{
@@ -230,7 +229,7 @@ namespace MyResource
 				if (ignitionFailure)
 				{
 					// CurrentRPM runs from 0 to 1 (the rev limit), so this is half revs.
-					if ((vehicle.CurrentRPM) >= 0.5f)
+					if (vehicle.CurrentRPM >= 0.5f)
 					{
 						vehicle.IsEngineRunning = false;
 					}
@@ -284,7 +283,7 @@ namespace MyResource
 			int playerPed = GetPlayerPed(-1);
 			int playervehicle = GetVehiclePedIsIn(playerPed, false);
 			oldSpeed = speed;
-			speed = GetEntitySpeed(GetVehiclePedIsIn(GetPlayerPed(-1), false));
+			speed = GetEntitySpeed(playervehicle);
 			Vector3 pos = GetEntityCoords(playerPed, true);
 			// Ejects when the car was above the safe speed (entity speed, m/s) and lost more than
 			// 3 in one frame.

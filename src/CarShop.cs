@@ -35,7 +35,7 @@ namespace MyResource
 
         public void OpenShopMenu(Vector3 spawn, float money)
         {
-            if (IsControlJustReleased(1, 69))
+            if (IsControlJustReleased(1, (int)Control.VehicleAttack))
             {
                 switch (menuIndex)
                 {

@@ -48,7 +48,7 @@ namespace MyResource
                 }
                 Menu.CreateMenu("Repair Shop", menuRows, menuIndex[1]);
 
-                if (IsControlJustReleased(1, 69))
+                if (IsControlJustReleased(1, (int)Control.VehicleAttack))
                 {
                     switch (menuIndex[1])
                     {
@@ -154,7 +154,7 @@ namespace MyResource
 
                 Menu.CreateMenu("Repair Shop", menuRows, menuIndex[1]);
 
-                if (IsControlJustReleased(1, 69))
+                if (IsControlJustReleased(1, (int)Control.VehicleAttack))
                 {
                     switch (menuIndex[1])
                     {
@@ -315,7 +315,7 @@ namespace MyResource
                 }
                 Menu.CreateMenu("Repair Shop", modRows, 4);
 
-                if (IsControlJustReleased(1, 69))
+                if (IsControlJustReleased(1, (int)Control.VehicleAttack))
                 {
                     if (menuIndex[1] == MenuTypesCount)
                     {

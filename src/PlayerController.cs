@@ -194,7 +194,7 @@ namespace MyResource
                 }
 
 
-                if (IsControlJustReleased(1, 38))
+                if (IsControlJustReleased(1, (int)Control.Pickup))
                 {
                     if (repairShops.IsPedInShop(RepairShops) && !repairShops.inShop)
                     {
@@ -307,7 +307,7 @@ namespace MyResource
             }
             else
             {
-                if (IsControlJustReleased(1, 38))
+                if (IsControlJustReleased(1, (int)Control.Pickup))
                 {
                     if (carShop.EnterCarShop(carDealers) != null && !cardealerMenu)
                     {

@@ -50,7 +50,7 @@ namespace MyResource.Properties
         {
             if (Game.PlayerPed.IsInVehicle())
             {
-                if (API.IsControlJustReleased(1, 38))
+                if (API.IsControlJustReleased(1, (int)Control.Pickup))
                 {
                     // Pressing again while the menu is open closes it, and pressing away from a
                     // shop keeps it closed.
@@ -126,7 +126,7 @@ namespace MyResource.Properties
                     position += 0.05f;
                 }
                 
-                if (API.IsControlJustReleased(1, 69))
+                if (API.IsControlJustReleased(1, (int)Control.VehicleAttack))
                 {
                     switch (menuIndex[1])
                     {
@@ -190,7 +190,7 @@ namespace MyResource.Properties
                     position += 0.05f;
                 }
 
-                if (API.IsControlJustReleased(1, 69))
+                if (API.IsControlJustReleased(1, (int)Control.VehicleAttack))
                 {
                     switch (menuIndex[1])
                     {

@@ -1,6 +1,6 @@
 namespace MyResource.Tests
 {
-    /// <summary>Jobs 29–30: the scripts of other versions that run beside the rest, MyScript and the old repair shop.</summary>
+    /// <summary>The scripts of other versions that run beside the rest, MyScript and the old repair shop.</summary>
     public class OtherVersionTests
     {
         [Fact]

@@ -1,6 +1,6 @@
 namespace MyResource.Tests
 {
-    /// <summary>Jobs 1–11: start, the player, money, shops from the server, commands, blackout, death.</summary>
+    /// <summary>Start, the player, money, shops from the server, commands, blackout, death.</summary>
     public class PlayerTests
     {
         [Fact]

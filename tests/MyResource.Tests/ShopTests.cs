@@ -1,6 +1,6 @@
 namespace MyResource.Tests
 {
-    /// <summary>Jobs 17–20: the repair shop with its Repaint and Modifications pages, the car dealer.</summary>
+    /// <summary>The repair shop with its Repaint and Modifications pages, the car dealer.</summary>
     public class ShopTests
     {
         /// <summary>In a car at the server's repair shop, with the given cash (the server starts at 300), the shop's menu open.</summary>

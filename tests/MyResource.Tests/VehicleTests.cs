@@ -1,6 +1,6 @@
 namespace MyResource.Tests
 {
-    /// <summary>Jobs 12–16: HUD, vehicle menu, seat belt, cruise control, damage model.</summary>
+    /// <summary>HUD, vehicle menu, seat belt, cruise control, damage model.</summary>
     public class VehicleTests
     {
         [Fact]

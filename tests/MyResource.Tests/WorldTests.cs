@@ -1,6 +1,6 @@
 namespace MyResource.Tests
 {
-    /// <summary>Jobs 21–28: storm waves, traffic, the zombie spawner, zombies, /SpawnPed, sabotage, /GamePool, items.</summary>
+    /// <summary>Storm waves, traffic, the zombie spawner, zombies, /SpawnPed, sabotage, /GamePool, items.</summary>
     public class WorldTests
     {
         [Fact]
